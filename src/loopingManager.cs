@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class loopingManager : MonoBehaviour
+{
+    public enum CurveType { Spirale, Looping, Toboggant }
+}
