@@ -25,8 +25,8 @@ namespace UnityEngine
         [SerializeField] private float m_pitch = 1f;
         [SerializeField] private bool m_loop;
         [SerializeField] private bool m_mute;
-        private bool m_playing;
-        private float m_startTime;
+        [System.NonSerialized] private bool m_playing;
+        [System.NonSerialized] private float m_startTime;
 
         public AudioClip clip { get => m_clip; set => m_clip = value; }
         public float volume { get => m_volume; set => m_volume = Mathf.Clamp01(value); }
@@ -34,9 +34,9 @@ namespace UnityEngine
         public bool loop { get => m_loop; set => m_loop = value; }
         public bool mute { get => m_mute; set => m_mute = value; }
 
-        public AudioClip lastPlayedClip { get; private set; }
-        public float lastOneShotVolumeScale { get; private set; }
-        public int playCount { get; private set; }
+        [field: System.NonSerialized] public AudioClip lastPlayedClip { get; private set; }
+        [field: System.NonSerialized] public float lastOneShotVolumeScale { get; private set; }
+        [field: System.NonSerialized] public int playCount { get; private set; }
 
         public bool isPlaying
         {
@@ -113,8 +113,9 @@ namespace UnityEngine
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
         private RuntimeAnimatorController m_controller;
-        private readonly Dictionary<AnimationClip, AnimationClip> m_overrides =
-            new Dictionary<AnimationClip, AnimationClip>(ReferenceEqualityComparer.Instance);
+        // Replaced, never changed in place, so a copy made by Instantiate keeps its own overrides.
+        private Dictionary<AnimationClip, AnimationClip> m_overrides = NewOverrides();
+        static Dictionary<AnimationClip, AnimationClip> NewOverrides() => new Dictionary<AnimationClip, AnimationClip>(ReferenceEqualityComparer.Instance);
 
         public AnimatorOverrideController() { }
         public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
@@ -126,7 +127,7 @@ namespace UnityEngine
             {
                 while (value is AnimatorOverrideController o) value = o.m_controller;
                 m_controller = value;
-                m_overrides.Clear();
+                m_overrides = NewOverrides();
             }
         }
 
@@ -137,7 +138,9 @@ namespace UnityEngine
             set
             {
                 if (originalClip == null) return;
-                if (value == null) m_overrides.Remove(originalClip); else m_overrides[originalClip] = value;
+                var d = new Dictionary<AnimationClip, AnimationClip>(m_overrides, ReferenceEqualityComparer.Instance);
+                if (value == null) d.Remove(originalClip); else d[originalClip] = value;
+                m_overrides = d;
             }
         }
         public AnimationClip this[string name]
@@ -199,7 +202,7 @@ namespace UnityEngine
     {
         [SerializeField] private RuntimeAnimatorController m_controller;
         [SerializeField] private bool m_applyRootMotion;
-        private float m_speed = 1f;
+        [System.NonSerialized] private float m_speed = 1f;
         private readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
         private readonly Dictionary<string, int> m_ints = new Dictionary<string, int>();
         private readonly Dictionary<string, bool> m_bools = new Dictionary<string, bool>();

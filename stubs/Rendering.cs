@@ -50,33 +50,36 @@ namespace UnityEngine
     // mainTextureScale. A new material's colour is white.
     public class Material : Object
     {
-        private readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
-        private readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
-        private readonly Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
-        private readonly Dictionary<string, Vector2> m_scales = new Dictionary<string, Vector2>();
+        private Dictionary<string, Color> m_colors;
+        private Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
+        private Dictionary<string, Vector2> m_offsets = new Dictionary<string, Vector2>();
+        private Dictionary<string, Vector2> m_scales = new Dictionary<string, Vector2>();
 
-        public Material() { m_colors["_Color"] = Color.white; }
+        public Material() { m_colors = new Dictionary<string, Color> { ["_Color"] = Color.white }; }
         public Material(Material source)
         {
             name = source.name;
-            m_colors = new Dictionary<string, Color>(source.m_colors);
-            m_textures = new Dictionary<string, Texture>(source.m_textures);
-            m_offsets = new Dictionary<string, Vector2>(source.m_offsets);
-            m_scales = new Dictionary<string, Vector2>(source.m_scales);
+            m_colors = source.m_colors;
+            m_textures = source.m_textures;
+            m_offsets = source.m_offsets;
+            m_scales = source.m_scales;
         }
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
-        public void SetColor(string name, Color value) => m_colors[name] = value;
+        public void SetColor(string name, Color value) => m_colors = With(m_colors, name, value);
         public Color GetColor(string name) => m_colors.TryGetValue(name, out var c) ? c : default;
-        public void SetTexture(string name, Texture value) => m_textures[name] = value;
+        public void SetTexture(string name, Texture value) => m_textures = With(m_textures, name, value);
         public Texture GetTexture(string name) => m_textures.TryGetValue(name, out var t) ? t : null;
-        public void SetTextureOffset(string name, Vector2 value) => m_offsets[name] = value;
+        public void SetTextureOffset(string name, Vector2 value) => m_offsets = With(m_offsets, name, value);
         public Vector2 GetTextureOffset(string name) => m_offsets.TryGetValue(name, out var v) ? v : Vector2.zero;
-        public void SetTextureScale(string name, Vector2 value) => m_scales[name] = value;
+        public void SetTextureScale(string name, Vector2 value) => m_scales = With(m_scales, name, value);
         public Vector2 GetTextureScale(string name) => m_scales.TryGetValue(name, out var v) ? v : Vector2.one;
+
+        // Copy on write, so copies (new Material(m), Instantiate) never share later changes.
+        static Dictionary<string, T> With<T>(Dictionary<string, T> d, string name, T value) => new Dictionary<string, T>(d) { [name] = value };
     }
 
     // sharedMaterials is handed out and taken in as a copy. Reading material (or materials) the
@@ -175,8 +178,8 @@ namespace UnityEngine
     // it); Emit adds to particleCount, which here only grows.
     public class ParticleSystem : Component
     {
-        private bool m_playing;
-        private int m_particleCount;
+        [System.NonSerialized] private bool m_playing;
+        [System.NonSerialized] private int m_particleCount;
 
         public bool isPlaying => m_playing;
         public int particleCount => m_particleCount;

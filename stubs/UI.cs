@@ -4,9 +4,9 @@
 // click is simulated by calling OnPointerClick on a Button, Toggle or EventTrigger. Written from
 // how src/ calls it, not from the engine's code.
 //
-// Listener lists (Button.onClick, Toggle.onValueChanged, EventTrigger.triggers) are held in
-// private unserialized fields, so an instantiated copy starts with none, as runtime listeners are
-// not copied by the engine either.
+// Listener lists (Button.onClick, Toggle.onValueChanged, EventTrigger.triggers) are ordinary
+// fields, so Instantiate copies them along with their listeners, as it does listeners wired in the
+// editor.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -196,7 +196,7 @@ namespace UnityEngine
 
     public class CanvasRenderer : Component
     {
-        private float m_alpha = 1f;
+        [System.NonSerialized] private float m_alpha = 1f;
         public void SetAlpha(float alpha) => m_alpha = alpha;
         public float GetAlpha() => m_alpha;
     }

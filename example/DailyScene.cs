@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class DailyScene
+{
+    public static void Build() { }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class MainUiScene
+{
+    public static void Build() { }
+}

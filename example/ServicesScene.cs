@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class ServicesScene
+{
+    public static void Build() { }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class ShopScene
+{
+    public static void Build() { }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public static class WorldScene
+{
+    public static void Build() { }
+}
