@@ -78,6 +78,9 @@ public class DeathScreenReviveOrSkip : MonoBehaviour
 		// Какое действие запустится, когда истечёт таймер
 		plannedAction = Revive;
 
+		reviveGameObject.SetActive(true);
+		StartCoroutine(UIManager.Instance.ObjectPop(0.25f, reviveGameObject.transform));
+
 		// Начало отсчета
 		StopCoroutine("Timer");
 		// The previous countdown is stopped first so that reopening the screen never runs two at

@@ -598,7 +598,16 @@ public class SC_ShopScreen : MonoBehaviour
 				foreach (var but in buy_buttons)
 				{
 					if(but.name == "BuyButton")
+					{
+						SC_SkinButton _cur = store_pages[x].cur_skin_button;
+						if(_cur.cl_buyable_item.buyable_status != SO_Shop.CL_BuyableItem.e_buyableStatus.Buyable)
+							but.SetUpButton(SC_BuyButton.e_buy_button_type.hidden, _cur);
+						else if(GameManager.Instance.currentCoins >= _cur.cl_buyable_item.i_item_value)
+							but.SetUpButton(SC_BuyButton.e_buy_button_type.can_buy, _cur);
+						else
+							but.SetUpButton(SC_BuyButton.e_buy_button_type.cant_buy, _cur);
 						return;
+					}
 				}
 			}
 		}
