@@ -55,15 +55,23 @@ public static class Program
     }
 
     /// <summary>Clicks the active Button, Toggle or EventTrigger of the GameObject named so, as a touch would.</summary>
+    /// <summary>"NAME k" clicks the k-th (from 0) of several active objects of that name.</summary>
     public static bool Click(string name)
     {
-        var go = GameObject.Find(name);
+        var parts = name.Split(' ');
+        int k = parts.Length > 1 && int.TryParse(parts[^1], out var i) ? i : 0;
+        if (parts.Length > 1 && k.ToString() == parts[^1]) name = string.Join(" ", parts[..^1]);
+        var go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name).Skip(k).FirstOrDefault();
         var data = new PointerEventData(null);
         if (go == null) { Console.WriteLine("nothing active is named " + name); return false; }
-        if (go.GetComponent<Button>() is Button b) b.OnPointerClick(data);
-        else if (go.GetComponent<Toggle>() is Toggle t) t.OnPointerClick(data);
-        else if (go.GetComponent<EventTrigger>() is EventTrigger e) e.OnPointerClick(data);
-        else { Console.WriteLine(name + " has no button"); return false; }
+        try
+        {
+            if (go.GetComponent<Button>() is Button b) b.OnPointerClick(data);
+            else if (go.GetComponent<Toggle>() is Toggle t) t.OnPointerClick(data);
+            else if (go.GetComponent<EventTrigger>() is EventTrigger e) e.OnPointerClick(data);
+            else { Console.WriteLine(name + " has no button"); return false; }
+        }
+        catch (Exception e) { Debug.LogException(e); }
         return true;
     }
 

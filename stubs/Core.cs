@@ -410,7 +410,8 @@ namespace UnityEngine
         internal T ChildComponent<T>(bool includeInactive) => ChildComponents<T>(includeInactive).FirstOrDefault();
         internal T[] ChildComponents<T>(bool includeInactive)
         {
-            if (!includeInactive && !gameObject.activeInHierarchy && !InAsset) return new T[0];
+            // The object called on is always searched (Unity's documented rule); inactive children only with includeInactive.
+            if (!includeInactive && !gameObject.activeInHierarchy && !InAsset) return gameObject.m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray();
             return SelfAndDescendants(includeInactive).SelectMany(t => t.gameObject.m_components).Where(c => !c.m_destroyed).OfType<T>().ToArray();
         }
         internal T ParentComponent<T>()
