@@ -34,7 +34,7 @@ public static class MainUiScene
         var hud = Panel("Hud", root);
         var tap = Kit.Ui<TapToPlay>("TapToPlay", hud);
         Kit.Set(tap, "_tapToPlay", tap.gameObject.AddComponent<Animator>());
-        var tapText = Kit.Label("TapToPlayText", tap.transform, "TAP");
+        var tapText = Kit.Label("TapToPlayText", tap.transform);
         Kit.Set(tapText.gameObject.AddComponent<PlayAnimationCurve>(), "textToBlink", tapText);
         var rank = Kit.Ui<PlayerRank>("PlayerRank", hud);
         rank.Curve = bump;
@@ -160,7 +160,7 @@ public static class MainUiScene
         ui._doubleCoins = doubleCoins.gameObject;
         ui._shopGetCOINS = Kit.Obj("ShopGetCoinsLink", root); // the shop's video button lives in scene 2
         ui._recive = revive.gameObject;
-        ui._skipbutton = ((GameObject)Kit.Get(death, "skipGameObject"));
+        ui._skipbutton = (GameObject)Kit.Get(death, "skipGameObject");
         Kit.Fill(ui);
 
         var gm = Object.FindObjectOfType<GameManager>();
