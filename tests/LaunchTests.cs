@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -5,11 +6,20 @@ using Xunit;
 public class LaunchTests
 {
     [Fact]
-    public void Launch_shows_the_start_screen_with_level_and_coins()
+    public void Launch_builds_the_level_and_shows_the_start_screen_then_missions_on_the_next_launch()
     {
-        var run = GameRun.Play("wait 2;screen");
-        Assert.DoesNotContain("Error:", run.Output);
-        Assert.Contains("登录成功", run.Output);
-        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(run.SaveDir, "Save.s")) || run.Output.Contains("> screen"));
+        Sandbox.NewSave();
+        Sandbox.Run(() =>
+        {
+            Play.Launch();
+            Assert.True(MarReceive.Instance.isLogin);
+            Assert.NotNull(Play.Find("PlayButton"));
+            Assert.Null(Play.Find("DailyMissionOkButton"));
+        });
+        Sandbox.Run(() =>
+        {
+            Play.Launch();
+            Assert.NotNull(Play.Find("DailyMissionOkButton"));
+        });
     }
 }

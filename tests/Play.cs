@@ -1,0 +1,36 @@
+// Drives the game the way example/ does: the same scene builders, frames and input commands.
+using System;
+using System.Linq;
+using UnityEngine;
+
+public static class Play
+{
+    /// <summary>Starts the game as the start does, and lets the scenes load and settle.</summary>
+    public static void Launch()
+    {
+        Debug.logToConsole = false;
+        Program.Start();
+        Program.Run(60);
+    }
+
+    /// <summary>Runs input commands, ';' between them, as the start reads them.</summary>
+    public static void Do(string script)
+    {
+        foreach (var line in script.Split(';'))
+            if (!Program.Command(line.Trim())) throw new ArgumentException(line);
+    }
+
+    /// <summary>Runs frames until the condition holds, at most the given seconds of game.</summary>
+    public static bool Until(Func<bool> condition, float seconds)
+    {
+        for (int i = 0; i < seconds * 60; i++)
+        {
+            if (condition()) return true;
+            Program.Run(1);
+        }
+        return condition();
+    }
+
+    public static GameObject Find(string name) => GameObject.Find(name);
+    public static SaveContainer Save => SC_SaveManager.saveContainer;
+}
