@@ -197,6 +197,7 @@ public class SC_DailyMission : MonoBehaviour
             SC_SaveManager.saveContainer.missionsProgression.missionsArray[0].i_missionID = randomMissionsIDs[0];
             SC_SaveManager.saveContainer.missionsProgression.missionsArray[1].i_missionID = randomMissionsIDs[1];
             SC_SaveManager.saveContainer.missionsProgression.missionsArray[2].i_missionID = randomMissionsIDs[2];
+            SC_SaveManager.Save();
         }
         else
         {
