@@ -21,10 +21,8 @@ public static class WorldScene
     public static MainCharacter player;
     public static Camera mainCamera, cinematicCamera;
     public static LevelManager levelManager;
-    public static Transform ground;
 
-    static float E(string n, float d) => float.TryParse(Environment.GetEnvironmentVariable(n), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v) ? v : d;
-    static float GripY = E("GY", 18f), GripSpacing = E("GS", 30f), GripRange = E("GR", 12f), PatternLength = E("PL", 60f), FirstGripZ = E("FZ", 25f);
+    const float GripY = 26f, GripSpacing = 30f, GripRange = 18f, PatternLength = 60f, FirstGripZ = 25f;
     static readonly Material gray = Kit.Mat("Gray", Color.gray);
     static GripSettings gripSettings;
     static RuntimeAnimatorController controller;
@@ -43,7 +41,7 @@ public static class WorldScene
         cinematicCamera = Kit.Add<Camera>("Cinematic Camera");
         cinematicCamera.enabled = false;
 
-        ground = Mesh("Sol_100", null, new Vector3(0, -20, 0), Kit.Mat("Sol", Color.gray)).transform;
+        var ground = Mesh("Sol_100", null, new Vector3(0, -20, 0), Kit.Mat("Sol", Color.gray)).transform;
         ground.gameObject.AddComponent<Ground>();
         Box(ground, new Vector3(0, -10, 0), new Vector3(2000, 20, 100000), true);
         var start = Mesh("StartPlatform", null, Vector3.zero);
@@ -75,6 +73,8 @@ public static class WorldScene
             Kit.Set(ai, "rope", aiRope);
             Kit.Set(ai, "percentageSpawnLocationZ", 0.05f * i);
             Kit.Set(ai, "spawnLocationY", 30f - 5 * i);
+            Kit.Set(ai, "minPlayerDistanceNeeded", true);
+            Kit.Set(ai, "maxPatternsToPlayer", 0.5f);
             ai.Crown = ai.transform.Find("Crown").GetComponent<MeshRenderer>();
             ai.gameObject.AddComponent<SC_AI_Skin>().Li_materials = new[] { Kit.Mat("SkinA", Color.red), Kit.Mat("SkinB", Color.blue), Kit.Mat("SkinC", Color.green) };
             Kit.Ui<Text>("RankText", ai.transform).gameObject.AddComponent<LockRotationText>().transform.localPosition = new Vector3(0, 3.5f, 0);
@@ -129,11 +129,11 @@ public static class WorldScene
         patterns.patternLengthZ = PatternLength;
         patterns.patterns = new Patterns
         {
-            veryEasy = Tier("VeryEasy", p => Coins(p, 0, 2), p => Coins(p, 1, 3)),
-            easy = Tier("Easy", p => { Coins(p, 0, 1); Obstacle(p, new Vector3(0, -14, 45)); }, p => { Coins(p, 2, 3); Obstacle(p, new Vector3(0, -16, 15)); }),
-            medium = Tier("Medium", p => { Coins(p, 0, 1); Ring(p, new Vector3(0, -6, 45)); }),
-            mediumHard = Tier("MediumHard", p => { Coins(p, 1, 2); Portal(p, new Vector3(0, -10, 45), new Vector3(0, 0, 52)); Obstacle(p, new Vector3(0, -16, 15)); }),
-            hard = Tier("Hard", p => { ObstacleLong(p, new Vector3(0, -14, 30)); Walkable(p, new Vector3(0, -6, 45)); }),
+            veryEasy = Tier("VeryEasy", p => Coins(p, 0, 1), p => Coins(p, 1)),
+            easy = Tier("Easy", p => { Coins(p, 0); Obstacle(p, new Vector3(0, -10, 15)); }, p => { Coins(p, 1); Obstacle(p, new Vector3(0, -12, 45)); }),
+            medium = Tier("Medium", p => { Coins(p, 0); Ring(p, new Vector3(0, -6, 45)); }),
+            mediumHard = Tier("MediumHard", p => { Portal(p, new Vector3(0, 9, 12), new Vector3(0, 9, 40)); Obstacle(p, new Vector3(0, -10, 45)); }),
+            hard = Tier("Hard", p => { Walkable(p, new Vector3(0, -8, 15)); ObstacleLong(p, new Vector3(0, -12, 45)); }),
         };
 
         Kit.Add<AiBattleManager>("AiBattleManager");
@@ -184,6 +184,7 @@ public static class WorldScene
         rope.sharedMaterial = Kit.Mat("Rope", Color.black);
         Kit.Set(character, "environementLayer", (LayerMask)(1 << Kit.EnvironementLayer));
         Kit.Set(character, "groundLayer", (LayerMask)(1 << Kit.GroundLayer));
+        Kit.Set(character, "minMaxBounceImpulse", new Vector2(10, 40));
         var crown = Mesh("Crown", root.transform, new Vector3(0, 3, 0));
         crown.gameObject.AddComponent<CrownPositionRotation>();
         crown.gameObject.SetActive(false);
@@ -263,10 +264,10 @@ public static class WorldScene
         return grip;
     }
 
-    // Coin waypoints on the swing path, at the given grip slots (every second one gets coins).
+    // Coin waypoints on the flight between two grips (LevelManager puts coins on every second one).
     static void Coins(Transform pattern, params int[] slots)
     {
-        foreach (var s in slots) Kit.Obj("CoinWaypoint", pattern, new Vector3(0, -9, s * GripSpacing / 2 + 6)).tag = "WaypointCoins";
+        foreach (var s in slots) Kit.Obj("CoinWaypoint", pattern, new Vector3(0, 8.5f, s * GripSpacing + 11)).tag = "WaypointCoins";
     }
 
     static Coin Coin(Transform parent, Vector3 position)
