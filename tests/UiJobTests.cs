@@ -6,14 +6,17 @@ using Xunit;
 
 public class UiJobTests
 {
-    // Play, swing on the first grip (after Q, a grip past half the level), let go and fall into the Ground.
+    // Play, then swing from grip to grip three times (past half the level) or let go too soon on the first, and fall into the Ground.
     static void Fall(bool pastHalf)
     {
         Play.Launch();
         Play.Do("click PlayButton");
-        Play.Until(() => UIManager.Instance.TutorialRunning, 5);
-        if (pastHalf) Play.Do("key Q");
-        Play.Do("press;wait 0.4;release");
+        if (pastHalf) Play.Do("wait 2.5;" + string.Join(";", Enumerable.Repeat("press;wait 1.55;release;wait 0.6", 3)));
+        else
+        {
+            Play.Until(() => UIManager.Instance.TutorialRunning, 5);
+            Play.Do("press;wait 0.4;release");
+        }
     }
 
     static string Text(string name) => Play.Find(name).GetComponent<Text>().text;
