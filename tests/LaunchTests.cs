@@ -23,7 +23,7 @@ public class LaunchTests
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Save.s")));
             Assert.True(MarReceive.Instance.isLogin);
             Assert.NotNull(SC_AbTestingManager.s_testing_value);
-            Assert.NotEmpty(Grip.list);
+            Assert.Equal(3, ((Transform)Kit.Get(Object.FindObjectOfType<LevelManager>(), "levelContainer")).childCount);
             Assert.True(EndLevel.Instance.transform.position.z > PatternManager.Instance.firstGripPosition.z);
             Assert.Equal("关卡 0", Text("RaceText"));
             Assert.Equal("0", Text("CoinsCount"));
@@ -90,6 +90,8 @@ public class LaunchTests
             Assert.True(GameManager.Instance.gameWon);
             Assert.Equal(1, Rankings.Instance.playerRanking);
             Assert.True(Play.Save.i_LongJump > 0);
+            Assert.True(SC_CinematicCamera.instance.cam_cinematic.enabled);
+            Assert.Equal("landing", Object.FindObjectOfType<SC_SoundManager>().audioSource.lastPlayedClip.name);
             Assert.NotNull(Kit.Get(Object.FindObjectOfType<LevelManager>(), "myFireworksInstance"));
             Play.Do("click DailyMissionNextButton");
             Assert.True(Play.Until(() => Play.Find("CollectButton") != null, 10));
