@@ -123,7 +123,7 @@ namespace UnityEngine
             => SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
-            // Same critically damped spring as Unity's (Game Programming Gems 4, 1.10).
+            // A critically damped spring (Game Programming Gems 4, 1.10).
             smoothTime = Mathf.Max(0.0001f, smoothTime);
             float omega = 2f / smoothTime;
             float k = omega * deltaTime;
@@ -604,7 +604,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>xorshift128 generator like Unity's; seeded from the clock at startup.</summary>
+    /// <summary>An xorshift128 generator, seeded from the clock at startup.</summary>
     public static class Random
     {
         [Serializable]
@@ -620,10 +620,17 @@ namespace UnityEngine
 
         public static void InitState(int seed)
         {
-            s.s0 = (uint)seed;
-            s.s1 = s.s0 * 1812433253u + 1u;
-            s.s2 = s.s1 * 1812433253u + 1u;
-            s.s3 = s.s2 * 1812433253u + 1u;
+            uint x = (uint)seed;
+            s.s0 = Mix(ref x); s.s1 = Mix(ref x); s.s2 = Mix(ref x); s.s3 = Mix(ref x) | 1u;
+        }
+
+        // Spreads one seed over the four state words (a SplitMix-style step).
+        static uint Mix(ref uint x)
+        {
+            uint z = x += 0x9E3779B9u;
+            z = (z ^ (z >> 16)) * 0x85EBCA6Bu;
+            z = (z ^ (z >> 13)) * 0xC2B2AE35u;
+            return z ^ (z >> 16);
         }
 
         static uint Next()
@@ -643,11 +650,10 @@ namespace UnityEngine
             return minInclusive + (maxInclusive - minInclusive) * t;
         }
 
-        /// <summary>Random int in [min, max) ; returns min when max == min, and a value in (max, min] when max &lt; min (as Unity does).</summary>
+        /// <summary>Random int in [min, max); min when max is not above min.</summary>
         public static int Range(int minInclusive, int maxExclusive)
         {
             if (minInclusive < maxExclusive) return (int)(minInclusive + (long)(Next() % (uint)((long)maxExclusive - minInclusive)));
-            if (minInclusive > maxExclusive) return (int)(minInclusive - (long)(Next() % (uint)((long)minInclusive - maxExclusive)));
             return minInclusive;
         }
     }
