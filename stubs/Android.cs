@@ -79,7 +79,7 @@ namespace UnityEngine
 
         internal static readonly AndroidJavaObject Activity = new AndroidJavaObject();
 
-        // ---- Settings (restored by Reset) ----
+        // ---- Settings ----
         /// <summary>getVideoFlag answer: a rewarded video is loaded.</summary>
         public static bool VideoReady { get; set; } = true;
         /// <summary>getIntersFlag answer: an interstitial is loaded.</summary>
@@ -91,7 +91,7 @@ namespace UnityEngine
         /// <summary>reqeustChannelValue answer; from SDK_CHANNEL, default "1007".</summary>
         public static string Channel { get; set; } = ChannelFromEnvironment();
 
-        // ---- State (cleared by Reset) ----
+        // ---- State ----
         public static bool BannerShown { get; private set; }
         public static int InterstitialCount { get; private set; }
         public static int SplashCount { get; private set; }
@@ -116,21 +116,6 @@ namespace UnityEngine
         {
             string value = Environment.GetEnvironmentVariable(ChannelEnvironmentVariable);
             return string.IsNullOrEmpty(value) ? DefaultChannel : value;
-        }
-
-        /// <summary>Clears the state and restores the settings to their defaults.</summary>
-        public static void Reset()
-        {
-            VideoReady = IntersReady = BigNativeReady = SupportsExit = true;
-            Channel = ChannelFromEnvironment();
-            BannerShown = NativeShown = ExitRequested = MoreGameOpened = ForumOpened = false;
-            InterstitialCount = SplashCount = RewardedVideoCount = NativeCheckCount = 0;
-            LoginCount = PayCount = 0;
-            DeliveredOrders.Clear();
-            LastCommandType = -1;
-            LastCommandMsg = null;
-            Commands.Clear();
-            Replies.Clear();
         }
 
         internal static object Invoke(AndroidJavaObject target, string methodName, object[] args, Type returnType)

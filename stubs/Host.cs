@@ -66,18 +66,6 @@ namespace UnityEngine
         public static void SetMouse(bool held) => mouseHeld = held;
         public static void PressKey(KeyCode key) => keysThisFrame.Add(key);
 
-        /// <summary>Clears every object, timer and queue, for a fresh start in the same process.</summary>
-        public static void Reset()
-        {
-            foreach (var go in allObjects.ToList()) if (go.transform.parent == null) DestroyNow(go);
-            allObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear();
-            delayedDestroy.Clear(); pendingLoads.Clear(); posted.Clear(); builders.Clear(); keysThisFrame.Clear();
-            mouseHeld = Input.s_mouse = Input.s_mousePrev = false; Input.s_keys.Clear(); Input.s_keysPrev.Clear();
-            Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f; Time.frameCount = 0; Time.timeScale = 1f;
-            levelLoadTime = 0f; activeScene = 0; quitRequested = false;
-            Physics.Reset();
-        }
-
         /// <summary>Runs one frame of the given length.</summary>
         public static void Step(float dt)
         {

@@ -151,8 +151,6 @@ namespace UnityEngine
         public static bool queriesHitTriggers = true;
         static HashSet<(Collider, Collider)> overlaps = new HashSet<(Collider, Collider)>();
 
-        internal static void Reset() => overlaps.Clear();
-
         static List<Collider> LiveColliders() =>
             EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.m_components).OfType<Collider>().Where(c => c.Live).ToList();
 

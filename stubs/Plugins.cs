@@ -27,13 +27,6 @@ namespace MoreMountains.NiceVibrations
             LastDefaultToRegularVibrate = defaultToRegularVibrate;
             HapticCount++;
         }
-
-        public static void Reset()
-        {
-            LastHaptic = HapticTypes.None;
-            LastDefaultToRegularVibrate = false;
-            HapticCount = 0;
-        }
     }
 }
 
