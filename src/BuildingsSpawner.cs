@@ -25,6 +25,7 @@ public class BuildingsSpawner : MonoBehaviour
     void Awake()
     {
         Instance = this;
+        buildingsContainer = transform;
     }
 
     public void InitBuildings(SC_CurvedWorldManager.e_curved_state _curved_state)
@@ -33,6 +34,7 @@ public class BuildingsSpawner : MonoBehaviour
         // half-built set.
         BuildingsMovement.instance.SetMovement(false);
         BuildingsMovement.instance.ClearCubesList();
+        ClearBuildingsContainer();
 
         BuildingPattern choosenPattern = selectedPattern = patterns[Random.Range(0, patterns.Count)];
 

@@ -101,6 +101,7 @@ public class LaunchTests
             Assert.Equal(1, Play.Save.i_levels);
             Assert.True(Play.Save.i_Coins >= round);
             Assert.Equal("关卡 1", Text("RaceText"));
+            Assert.Equal(BuildingsMovement.instance.cubes.Count, BuildingsSpawner.Instance.transform.childCount);
         });
     }
 }
