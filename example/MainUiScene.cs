@@ -28,6 +28,7 @@ public static class MainUiScene
         Loc("DailyMissionsLabel", Kit.Button("DailyMissionsButton", start, () => SC_DailyMission.instance.OpenDailyMissionsButton()).transform, 9);
         var doubleCoins = Kit.Ui<Image>("DoubleCoinsButton", start);
         doubleCoins.gameObject.AddComponent<Button>().onClick.AddListener(doubleCoins.gameObject.AddComponent<StartScreenDoubleCoinGain>().AdRequest);
+        doubleCoins.gameObject.SetActive(false); // UIManager.enableWatchVidioButton shows it once a video is ready
         Kit.Ui<MoreGame>("MoreGamesButton", start).gameObject.AddComponent<Button>();
 
         // HUD and coins
