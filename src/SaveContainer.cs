@@ -32,7 +32,8 @@ public class SaveContainer
     {
         // -1 means no daily reward taken yet.
         public int i_DayOfLastDailyReward = -1;
-        public int i_current_reward_step;
+        // SC_DailyReward moves the step on before it pays that step's reward, so the first reward is step 0.
+        public int i_current_reward_step = -1;
         public int i_current_reward_week;
     }
 

@@ -126,17 +126,17 @@ public class ScreenJobTests
             int coins = Coins;
             Play.Do("wait 2");
             Assert.Equal(new[] { "+50", "+75", "+100", "+150", "+250" },
-                new[] { "Day1CoinsDone", "Day2CoinsDone", "Day3Coins", "Day4Coins", "Day5Coins" }.Select(Text));
-            Assert.Equal(1, Play.Save.dailyRewardProgression.i_current_reward_step);
+                new[] { "Day1CoinsDone", "Day2Coins", "Day3Coins", "Day4Coins", "Day5Coins" }.Select(Text));
+            Assert.Equal(0, Play.Save.dailyRewardProgression.i_current_reward_step);
             Assert.Equal(DateTime.Now.Day, Play.Save.dailyRewardProgression.i_DayOfLastDailyReward);
-            Assert.Equal(coins + 75, Coins);
-            Assert.Equal(coins + 75, Play.Save.i_Coins);
+            Assert.Equal(coins + 50, Coins);
+            Assert.Equal(coins + 50, Play.Save.i_Coins);
             Play.Do("click DailyRewardButton");
             Race();
             Collect();
             Play.Do("wait 5");
             Assert.Null(Play.Find("DailyRewardScreen"));
-            Assert.Equal(1, Play.Save.dailyRewardProgression.i_current_reward_step);
+            Assert.Equal(0, Play.Save.dailyRewardProgression.i_current_reward_step);
         });
     }
 
