@@ -62,7 +62,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) result.Add(go);
                 foreach (var c in go.m_components)
-                    if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) result.Add(c);
+                    if (type.IsInstanceOfType(c)) result.Add(c);
             }
             return result.ToArray();
         }
