@@ -11,7 +11,6 @@ public class LaunchTests
     const string Win = "press;wait 1.55;release;wait 0.6";
 
     static string Mode() => ((System.Delegate)Kit.Get(MainCharacter.Instance, "DoAction")).Method.Name;
-    static string Text(string name) => Play.Find(name).GetComponent<Text>().text;
 
     [Fact]
     public void Launch_makes_the_save_builds_the_level_and_shows_the_start_screen_then_missions_on_the_next_launch()
@@ -25,8 +24,8 @@ public class LaunchTests
             Assert.NotNull(SC_AbTestingManager.s_testing_value);
             Assert.Equal(3, ((Transform)Kit.Get(Object.FindObjectOfType<LevelManager>(), "levelContainer")).childCount);
             Assert.True(EndLevel.Instance.transform.position.z > PatternManager.Instance.firstGripPosition.z);
-            Assert.Equal("关卡 0", Text("RaceText"));
-            Assert.Equal("0", Text("CoinsCount"));
+            Assert.Equal("关卡 0", Play.Text("RaceText"));
+            Assert.Equal("0", Play.Text("CoinsCount"));
             Assert.NotNull(Play.Find("PlayButton"));
             Assert.Null(Play.Find("DailyMissionOkButton"));
         });
@@ -95,12 +94,12 @@ public class LaunchTests
             Assert.NotNull(Kit.Get(Object.FindObjectOfType<LevelManager>(), "myFireworksInstance"));
             Play.Do("click DailyMissionNextButton");
             Assert.True(Play.Until(() => Play.Find("CollectButton") != null, 10));
-            Assert.Equal("第一名", Text("EndTitle"));
+            Assert.Equal("第一名", Play.Text("EndTitle"));
             int round = GameManager.Instance.currentCoins - Play.Save.i_Coins;
             Play.Do("click CollectButton;wait 3");
             Assert.Equal(1, Play.Save.i_levels);
             Assert.True(Play.Save.i_Coins >= round);
-            Assert.Equal("关卡 1", Text("RaceText"));
+            Assert.Equal("关卡 1", Play.Text("RaceText"));
             Assert.Equal(BuildingsMovement.instance.cubes.Count, BuildingsSpawner.Instance.transform.childCount);
         });
     }

@@ -32,5 +32,6 @@ public static class Play
     }
 
     public static GameObject Find(string name) => GameObject.Find(name);
+    public static string Text(string name) => Find(name).GetComponent<UnityEngine.UI.Text>().text;
     public static SaveContainer Save => SC_SaveManager.saveContainer;
 }

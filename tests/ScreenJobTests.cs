@@ -53,7 +53,6 @@ public class ScreenJobTests
         Play.Do("click CollectButton");
     }
 
-    static string Text(string name) => Play.Find(name).GetComponent<Text>().text;
     static int Coins => GameManager.Instance.currentCoins;
     static int Yesterday => DateTime.Now.AddDays(-1).Day;
 
@@ -126,7 +125,7 @@ public class ScreenJobTests
             int coins = Coins;
             Play.Do("wait 2");
             Assert.Equal(new[] { "+50", "+75", "+100", "+150", "+250" },
-                new[] { "Day1CoinsDone", "Day2Coins", "Day3Coins", "Day4Coins", "Day5Coins" }.Select(Text));
+                new[] { "Day1CoinsDone", "Day2Coins", "Day3Coins", "Day4Coins", "Day5Coins" }.Select(Play.Text));
             Assert.Equal(0, Play.Save.dailyRewardProgression.i_current_reward_step);
             Assert.Equal(DateTime.Now.Day, Play.Save.dailyRewardProgression.i_DayOfLastDailyReward);
             Assert.Equal(coins + 50, Coins);
@@ -156,7 +155,7 @@ public class ScreenJobTests
             Assert.Equal(coins + 100, Coins);
             Assert.Equal((5, 1), (Play.Save.dailyRewardProgression.i_current_reward_step, Play.Save.dailyRewardProgression.i_current_reward_week));
             Assert.Equal(new[] { "+100", "+150", "+200", "+300", "+500" },
-                new[] { "Day1CoinsDone", "Day2Coins", "Day3Coins", "Day4Coins", "Day5Coins" }.Select(Text));
+                new[] { "Day1CoinsDone", "Day2Coins", "Day3Coins", "Day4Coins", "Day5Coins" }.Select(Play.Text));
         });
         Sandbox.Run(() =>
         {
@@ -170,7 +169,7 @@ public class ScreenJobTests
             Assert.Equal(coins + 500, Coins);
             Assert.Equal((14, 1), (Play.Save.dailyRewardProgression.i_current_reward_step, Play.Save.dailyRewardProgression.i_current_reward_week));
             Assert.Equal(new[] { "+100", "+150", "+200", "+300", "+500" },
-                new[] { "Day1CoinsDone", "Day2CoinsDone", "Day3CoinsDone", "Day4CoinsDone", "Day5CoinsDone" }.Select(Text));
+                new[] { "Day1CoinsDone", "Day2CoinsDone", "Day3CoinsDone", "Day4CoinsDone", "Day5CoinsDone" }.Select(Play.Text));
         });
     }
 
@@ -190,14 +189,14 @@ public class ScreenJobTests
                     .Select(m => new SaveContainer.CL_Mission { i_missionID = m.Item1, i_lastSavedProgression = m.Item2 }).ToArray();
             });
             Play.Launch();
-            Assert.Equal(new[] { "参加一场比赛", "到达终点2次", "超越10名对手" }, new[] { "Mission0Name", "Mission1Name", "Mission2Name" }.Select(Text));
-            Assert.Equal(new[] { "0/1", "1/2", "0/10" }, new[] { "Mission0Progress", "Mission1Progress", "Mission2Progress" }.Select(Text));
-            Assert.StartsWith((24 - DateTime.Now.Hour).ToString("00") + ":", Text("DailyMissionCountdown"));
+            Assert.Equal(new[] { "参加一场比赛", "到达终点2次", "超越10名对手" }, new[] { "Mission0Name", "Mission1Name", "Mission2Name" }.Select(Play.Text));
+            Assert.Equal(new[] { "0/1", "1/2", "0/10" }, new[] { "Mission0Progress", "Mission1Progress", "Mission2Progress" }.Select(Play.Text));
+            Assert.StartsWith((24 - DateTime.Now.Hour).ToString("00") + ":", Play.Text("DailyMissionCountdown"));
             Play.Do("click DailyMissionOkButton");
             Race();
             Assert.NotNull(Play.Find("Mission0Done"));
             Assert.NotNull(Play.Find("Mission1Done"));
-            Assert.Equal("3/10", Text("Mission2Progress"));
+            Assert.Equal("3/10", Play.Text("Mission2Progress"));
             Assert.True(Play.Until(() => Coins == 50 + 100, 2));
             Assert.Equal(new[] { true, true, false }, Play.Save.missionsProgression.missionsArray.Select(m => m.b_missionCompleted));
         });
@@ -254,7 +253,7 @@ public class ScreenJobTests
             Play.Do("click ShopButton;click SkinButton(Clone) 1");
             Assert.True(Clothes("Liam_Hoodie").activeSelf);
             Assert.NotNull(Play.Find("BuyButton"));
-            Assert.Equal("1000", Text("BuyButtonPrice"));
+            Assert.Equal("1000", Play.Text("BuyButtonPrice"));
             Play.Do("click BuyButton");
             Assert.Equal((2000, 2000), (Coins, Play.Save.i_Coins));
             Assert.Equal(new[] { "Liam_Tshirt", "Liam_Hoodie" }, Play.Save.shop.li_normal_clothes);
@@ -283,9 +282,9 @@ public class ScreenJobTests
         {
             EditSave(s => { s.i_Coins = 750; s.b_isFirstLaunch = false; });
             Start();
-            Assert.Equal("3", Text("ShopNotificationCount"));
+            Assert.Equal("3", Play.Text("ShopNotificationCount"));
             Play.Do("click ShopButton");
-            Assert.Equal("500", Text("UnlockButtonPrice"));
+            Assert.Equal("500", Play.Text("UnlockButtonPrice"));
             Play.Do("click UnlockButton");
             Assert.Equal((250, 250), (Coins, Play.Save.i_Coins));
             Assert.True(Play.Until(() => Play.Save.shop.li_normal_clothes.Count == 2, 10));
@@ -299,7 +298,7 @@ public class ScreenJobTests
             Assert.Equal(500, Play.Save.i_Coins);
             Assert.True(Play.Find("UnlockButton").GetComponent<Button>().interactable);
             Play.Do("click CloseShopButton");
-            Assert.Equal("2", Text("ShopNotificationCount"));
+            Assert.Equal("2", Play.Text("ShopNotificationCount"));
         });
     }
 

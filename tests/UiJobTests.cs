@@ -19,7 +19,6 @@ public class UiJobTests
         }
     }
 
-    static string Text(string name) => Play.Find(name).GetComponent<Text>().text;
 
     [Fact]
     public void Dying_past_half_the_level_offers_a_revive_video_that_puts_the_player_back_in_the_race()
@@ -35,7 +34,7 @@ public class UiJobTests
             Assert.NotNull(Play.Find("ReviveButton"));
             Assert.Equal(0f, Time.timeScale);
             Play.Do("wait 2.2");
-            Assert.Equal("8s", Text("TimerText"));
+            Assert.Equal("8s", Play.Text("TimerText"));
             Play.Do("click ReviveButton;wait 0.1");
             Assert.Equal(1, AndroidActivityStandIn.RewardedVideoCount);
             Assert.Null(Play.Find("DeathScreenPanel"));
@@ -102,7 +101,7 @@ public class UiJobTests
             Play.Launch();
             Play.Do("click DailyMissionOkButton;click DoubleCoinsButton;wait 1");
             Assert.True(UIManager.Instance.isDouble);
-            Assert.StartsWith("09:5", Text("DoubleCoinsTimer"));
+            Assert.StartsWith("09:5", Play.Text("DoubleCoinsTimer"));
             Assert.False(Play.Find("DoubleCoinsButton").GetComponent<Button>().enabled);
             Play.Do("click PlayButton;wait 0.5");
             UnityEngine.Object.FindObjectOfType<Coin>().transform.position = MainCharacter.Instance.transform.position;
@@ -115,7 +114,7 @@ public class UiJobTests
         {
             Play.Launch();
             Assert.True(UIManager.Instance.isDouble);
-            Assert.StartsWith("05:5", Text("DoubleCoinsTimer"));
+            Assert.StartsWith("05:5", Play.Text("DoubleCoinsTimer"));
             Play.Save.s_date_double_coin = DateTime.Now.AddMinutes(-10).ToString();
             SC_SaveManager.Save();
         });
@@ -138,8 +137,8 @@ public class UiJobTests
             Play.Do("click DailyMissionNextButton;wait 2.5");
             int coins = GameManager.Instance.collectedCoins, m = MultiplyCoinEarn.Multiplier, before = Play.Save.i_Coins;
             Assert.Contains(m, new[] { 2, 3, 5 });
-            Assert.Equal("X" + m, Text("MultiplyNumber"));
-            Assert.Equal((coins * m).ToString(), Text("MultiplyCoins"));
+            Assert.Equal("X" + m, Play.Text("MultiplyNumber"));
+            Assert.Equal((coins * m).ToString(), Play.Text("MultiplyCoins"));
             Play.Do("click MultiplyButton;wait 3");
             Assert.Equal(1, AndroidActivityStandIn.RewardedVideoCount);
             Assert.Equal(before + coins * m, Play.Save.i_Coins);
