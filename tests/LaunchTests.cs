@@ -8,7 +8,6 @@ using Xunit;
 
 public class LaunchTests
 {
-    const string Win = "press;wait 1.55;release;wait 0.6";
 
     static string Mode() => ((System.Delegate)Kit.Get(MainCharacter.Instance, "DoAction")).Method.Name;
 
@@ -83,8 +82,8 @@ public class LaunchTests
         Sandbox.Run(() =>
         {
             Play.Launch();
-            Play.Do("click PlayButton;wait 2.5");
-            for (int i = 0; i < 8; i++) Play.Do(Win);
+            Play.Do("click PlayButton");
+            Play.Swing(8);
             Assert.True(Play.Until(() => Play.Find("DailyMissionNextButton") != null, 10));
             Assert.True(GameManager.Instance.gameWon);
             Assert.Equal(1, Rankings.Instance.playerRanking);

@@ -5,6 +5,13 @@ using UnityEngine;
 
 public static class Play
 {
+    /// <summary>From 2.5 s after Play, the given number of swings from grip to grip (eight win levels 0 to 2).</summary>
+    public static void Swing(int grips)
+    {
+        Do("wait 2.5");
+        for (int i = 0; i < grips; i++) Do("press;wait 1.55;release;wait 0.6");
+    }
+
     /// <summary>Starts the game as the start does, and lets the scenes load and settle.</summary>
     public static void Launch()
     {

@@ -34,7 +34,7 @@ public class ScreenJobTests
     {
         var p = MainCharacter.Instance;
         Play.Do("click PlayButton");
-        if (Play.Save.i_levels < 3) Play.Do("wait 2.5;" + string.Join(";", Enumerable.Repeat("press;wait 1.55;release;wait 0.6", 8)));
+        if (Play.Save.i_levels < 3) Play.Swing(8);
         for (int i = 0; i < 1200 && !p.HasFinished; i++)
         {
             if (UIManager.Instance.TutorialRunning) Play.Do("tap");

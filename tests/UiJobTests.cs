@@ -11,7 +11,7 @@ public class UiJobTests
     {
         Play.Launch();
         Play.Do("click PlayButton");
-        if (pastHalf) Play.Do("wait 2.5;" + string.Join(";", Enumerable.Repeat("press;wait 1.55;release;wait 0.6", 3)));
+        if (pastHalf) Play.Swing(3);
         else
         {
             Play.Until(() => UIManager.Instance.TutorialRunning, 5);
