@@ -11,10 +11,10 @@ public static class DailyScene
         var reward = Kit.Add<SC_DailyReward>("DailyRewardCanvas");
         reward.gameObject.AddComponent<Canvas>();
         reward.ScreenDailyReward = Kit.Ui<RectTransform>("DailyRewardScreen", reward.transform);
-        Loc("DailyRewardTitle", reward.ScreenDailyReward, 8);
+        Kit.Loc("DailyRewardTitle", reward.ScreenDailyReward, 8);
         reward.li_sc_rewards = Enumerable.Range(1, 5).Select(d => Reward("Day" + d, reward.ScreenDailyReward)).ToList();
         var collect = Kit.Button("DailyRewardButton", reward.ScreenDailyReward, () => reward.ShowDailyReward(false));
-        Loc("DailyRewardButtonText", collect.transform, 11);
+        Kit.Loc("DailyRewardButtonText", collect.transform, 11);
         reward.ElementDailyReward = reward.li_sc_rewards.Select(r => r.transform).Append(collect.transform).ToList();
         var rewards = Kit.Asset<SO_DailyRewardsList>("DailyRewards");
         rewards.cl_weeks = new[] { new[] { 50, 75, 100, 150, 250 }, new[] { 100, 150, 200, 300, 500 } }.Select(w => new SO_DailyRewardsList.Cl_WeekOfRewards
@@ -25,14 +25,14 @@ public static class DailyScene
         var daily = Kit.Add<SC_DailyMission>("DailyMissionCanvas");
         daily.gameObject.AddComponent<Canvas>();
         var screen = daily.ScreenDailyMission = Kit.Ui<RectTransform>("DailyMissionScreen", daily.transform);
-        var title = Loc("DailyMissionTitle", screen, 9);
+        var title = Kit.Loc("DailyMissionTitle", screen, 9);
         daily.SubtitleDailyMission = Kit.Label("DailyMissionCountdown", screen);
         daily.li_Sc_Missions = Enumerable.Range(0, 3).Select(i => Mission(i, screen)).ToList();
         daily.ElementDailyMission = daily.li_Sc_Missions.Select(m => m.transform).Prepend(title.transform).ToList();
         daily.BouttonOkDailyMission = Kit.Button("DailyMissionOkButton", screen, daily.OnClickStartDailyMission).transform;
-        Loc("DailyMissionOkText", daily.BouttonOkDailyMission, 11);
+        Kit.Loc("DailyMissionOkText", daily.BouttonOkDailyMission, 11);
         daily.BouttonNextDailyMission = Kit.Button("DailyMissionNextButton", screen, daily.OnClickNextDailyMission).transform;
-        Loc("DailyMissionNextText", daily.BouttonNextDailyMission, 12);
+        Kit.Loc("DailyMissionNextText", daily.BouttonNextDailyMission, 12);
         daily.animationPop = AnimationCurve.EaseInOut(0, 0, 1, 1);
         // Objectives and coins per difficulty (slot 1 easy, slot 2 medium, slot 3 hard); text ids 20-30 follow the type order.
         var missions = new (T type, int[] goals)[] {
@@ -44,16 +44,6 @@ public static class DailyScene
         daily.list_missions.missionDescriptions = missions.Select(m => new MissionDescription
             { missiontype = m.type, missionIdName = 20 + (int)m.type, objectiveValues = m.goals, i_RewardValues = new[] { 50, 100, 200 } }).ToArray();
         screen.gameObject.SetActive(false);
-    }
-
-    /// <summary>A label whose text comes from Texts.txt by id (SC_LanguageClient).</summary>
-    public static Text Loc(string name, Transform parent, int id)
-    {
-        var t = Kit.Label(name, parent);
-        var c = t.gameObject.AddComponent<SC_LanguageClient>();
-        c._txt = t;
-        c._id = id;
-        return t;
     }
 
     static Sc_Reward Reward(string name, Transform parent)

@@ -19,13 +19,13 @@ public static class MainUiScene
 
         // Start screen
         var start = Panel("StartScreen", root);
-        Loc("PlayLabel", Kit.Button("PlayButton", start, () => { ui.OnClickPlayButtonSound(); ui.StartGame(); }).transform, 1);
+        Kit.Loc("PlayLabel", Kit.Button("PlayButton", start, () => { ui.OnClickPlayButtonSound(); ui.StartGame(); }).transform, 1);
         var wheelCount = Panel("WheelCount", start);
         ui.txt_RaceStartScreen = Kit.Label("RaceText", start);
         ui.txt_WheelCountStartScreen = Kit.Label("WheelCountText", wheelCount);
-        Loc("SettingsLabel", Kit.Button("SettingsButton", start, () => ui.DisplayParameters(true)).transform, 4);
-        Loc("ShopLabel", Kit.Button("ShopButton", start, () => SC_ShopScreen.Instance.Show_ShopScreen(true)).transform, 3);
-        Loc("DailyMissionsLabel", Kit.Button("DailyMissionsButton", start, () => SC_DailyMission.instance.OpenDailyMissionsButton()).transform, 9);
+        Kit.Loc("SettingsLabel", Kit.Button("SettingsButton", start, () => ui.DisplayParameters(true)).transform, 4);
+        Kit.Loc("ShopLabel", Kit.Button("ShopButton", start, () => SC_ShopScreen.Instance.Show_ShopScreen(true)).transform, 3);
+        Kit.Loc("DailyMissionsLabel", Kit.Button("DailyMissionsButton", start, () => SC_DailyMission.instance.OpenDailyMissionsButton()).transform, 9);
         var doubleCoins = Kit.Ui<Image>("DoubleCoinsButton", start);
         doubleCoins.gameObject.AddComponent<Button>().onClick.AddListener(doubleCoins.gameObject.AddComponent<StartScreenDoubleCoinGain>().AdRequest);
         doubleCoins.gameObject.SetActive(false); // UIManager.enableWatchVidioButton shows it once a video is ready
@@ -67,22 +67,22 @@ public static class MainUiScene
 
         // Settings
         var settings = Panel("SettingsScreen", root, false);
-        Loc("SettingsTitle", settings, 4);
+        Kit.Loc("SettingsTitle", settings, 4);
         var sound = Toggle("SoundToggle", settings, 5, ui.EnableSound);
         var vibration = Toggle("VibrationToggle", settings, 6, ui.EnableVibration);
         Kit.Button("FacebookButton", settings, ui.OnclickOpenFacebookPage);
         Kit.Button("InstagramButton", settings, ui.OnclickOpenInstagramPage);
-        Loc("SettingsCloseLabel", Kit.Button("SettingsCloseButton", settings, () => ui.DisplayParameters(false)).transform, 11);
+        Kit.Loc("SettingsCloseLabel", Kit.Button("SettingsCloseButton", settings, () => ui.DisplayParameters(false)).transform, 11);
 
         // Death screen: the script stays on an active object, its screen starts hidden (Awake).
         var death = Kit.Ui<DeathScreenReviveOrSkip>("DeathScreen", root);
         var deathPanel = Panel("DeathScreenPanel", death.transform);
         var timer = Panel("ReviveTimer", deathPanel);
         var revive = Kit.Button("ReviveButton", deathPanel, death.AdRequest);
-        Loc("ReviveLabel", revive.transform, 10);
+        Kit.Loc("ReviveLabel", revive.transform, 10);
         var noThanks = Kit.Button("NoThanksReviveButton", deathPanel, death.Failure);
         noThanks.gameObject.AddComponent<CanvasRenderer>();
-        Loc("NoThanksLabel", noThanks.transform, 7);
+        Kit.Loc("NoThanksLabel", noThanks.transform, 7);
         Set(death, "screen", deathPanel.gameObject, "timerGameObject", timer.gameObject, "timerImage", Kit.Ui<Image>("TimerImage", timer),
             "timerText", Kit.Label("TimerText", timer), "reviveGameObject", revive.gameObject, "noThanksGameObject", noThanks.gameObject);
         Kit.Fill(death);
@@ -91,7 +91,7 @@ public static class MainUiScene
         var wheelScreen = Panel("WheelOfFortuneScreen", root, false);
         var wheel = wheelScreen.gameObject.AddComponent<WheelOfFortuneManager>();
         var popup = Panel("PopupParent", wheelScreen);
-        Loc("WheelTitle", popup, 16).GetComponent<SC_LanguageClient>().replace = true;
+        Kit.Loc("WheelTitle", popup, 16).GetComponent<SC_LanguageClient>().replace = true;
         wheel.Spinner = Kit.Obj("Spinner", popup);
         wheel.spinDuration = 3f;
         wheel.animCurve = pop;
@@ -105,11 +105,11 @@ public static class MainUiScene
         var choices = Kit.Ui<Image>("WheelChoices", popup);
         wheel.nothanks = choices.transform;
         Kit.Button("SpinAgainButton", choices.transform, wheel.Success);
-        Loc("WheelNoThanksLabel", Kit.Button("WheelNoThanksButton", choices.transform, wheel.NoThanks).transform, 7);
+        Kit.Loc("WheelNoThanksLabel", Kit.Button("WheelNoThanksButton", choices.transform, wheel.NoThanks).transform, 7);
         Kit.Fill(choices.gameObject.AddComponent<spinagain>());
         wheel.NewSkinPanel = Panel("NewSkinPanel", popup).gameObject;
         wheel.SkinIcon = Kit.Ui<Image>("SkinIcon", wheel.NewSkinPanel.transform);
-        Loc("WheelUnlockSkinLabel", Kit.Button("WheelUnlockSkinButton", wheel.NewSkinPanel.transform, () => wheel.UnlockSkin(true)).transform, 11);
+        Kit.Loc("WheelUnlockSkinLabel", Kit.Button("WheelUnlockSkinButton", wheel.NewSkinPanel.transform, () => wheel.UnlockSkin(true)).transform, 11);
         wheel.BlueRewardPanelSkin = Panel("BlueRewardPanelSkin", popup).gameObject;
         wheel.SkinRewardIcon = Kit.Ui<Image>("SkinRewardIcon", wheel.BlueRewardPanelSkin.transform);
         wheel.Noadtext = Panel("NoAdText", popup, false).gameObject;
@@ -181,21 +181,12 @@ public static class MainUiScene
         return t;
     }
 
-    static Text Loc(string name, Transform parent, int id)
-    {
-        var t = Kit.Label(name, parent);
-        var c = t.gameObject.AddComponent<SC_LanguageClient>();
-        c._txt = t;
-        c._id = id;
-        return t;
-    }
-
     static Toggle Toggle(string name, Transform parent, int label, UnityEngine.Events.UnityAction<bool> onChange)
     {
         var t = Kit.Ui<Toggle>(name, parent);
         t.isOn = true;
         t.onValueChanged.AddListener(onChange);
-        Loc(name + "Label", t.transform, label);
+        Kit.Loc(name + "Label", t.transform, label);
         return t;
     }
 

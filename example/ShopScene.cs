@@ -14,7 +14,7 @@ public static class ShopScene
         shop.gameObject.AddComponent<Canvas>();
         var screen = Kit.Ui<RectTransform>("ShopScreen", shop.transform);
         Kit.Set(shop, "t_screenshop", screen);
-        DailyScene.Loc("ShopTitle", screen, 3);
+        Kit.Loc("ShopTitle", screen, 3);
         Kit.Set(shop, "t_ButtonTabsParent", Kit.Ui<RectTransform>("ShopTabs", screen));
         Kit.Set(shop, "t_ContentTabsParent", Kit.Ui<RectTransform>("ShopContents", screen));
         Kit.Button("CloseShopButton", screen, () => shop.Show_ShopScreen(false));
