@@ -14,7 +14,7 @@ public static class Program
     {
         Start();
         string line;
-        while ((line = Console.ReadLine()) != null && !EngineHost.QuitRequested)
+        while ((line = Console.ReadLine()) != null)
         {
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;

@@ -70,7 +70,6 @@ namespace UnityEngine
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum Space { World, Self }
-    public enum HideFlags { None }
 
     public sealed class GameObject : Object
     {
@@ -144,7 +143,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => m_components.FirstOrDefault(c => !c.m_destroyed && type.IsInstanceOfType(c));
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null && !(component is Object o && !o); }
         public T[] GetComponents<T>() => m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => transform.ChildComponent<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.ChildComponents<T>(includeInactive);
@@ -178,9 +176,6 @@ namespace UnityEngine
             }
             return EngineHost.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 
     public class Component : Object
@@ -193,7 +188,6 @@ namespace UnityEngine
         public bool CompareTag(string t) => m_gameObject.tag == t;
         public T GetComponent<T>() => m_gameObject == null ? default : m_gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => m_gameObject?.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => m_gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
@@ -225,8 +219,6 @@ namespace UnityEngine
         internal bool m_awoken, m_onEnabled, m_started;
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 
-        public bool useGUILayout;
-        public static void print(object message) => Debug.Log(message);
 
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartRoutine(this, routine, null);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -324,8 +316,6 @@ namespace UnityEngine
         public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
         public void SetSiblingIndex(int index) { if (m_parent == null) return; m_parent.m_children.Remove(this); m_parent.m_children.Insert(Math.Min(index, m_parent.m_children.Count), this); }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -369,7 +359,6 @@ namespace UnityEngine
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? rotation * t : t;
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
         {
@@ -437,17 +426,12 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
 
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal readonly float m_seconds; public WaitForSeconds(float seconds) { m_seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -460,18 +444,6 @@ namespace UnityEngine
         readonly float m_until;
         public WaitForSecondsRealtime(float time) { m_until = Time.unscaledTime + time; }
         public override bool keepWaiting => Time.unscaledTime < m_until;
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => !m_predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-        public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
-        public override bool keepWaiting => m_predicate();
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -550,17 +522,13 @@ namespace UnityEngine
     {
         internal static bool s_mouse, s_mousePrev;
         internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysPrev = new HashSet<KeyCode>();
-        public static Vector3 mousePosition { get; internal set; } = new Vector3(540, 960, 0);
         public static bool GetMouseButton(int button) => button == 0 && s_mouse;
         public static bool GetMouseButtonDown(int button) => button == 0 && s_mouse && !s_mousePrev;
         public static bool GetMouseButtonUp(int button) => button == 0 && !s_mouse && s_mousePrev;
         public static bool GetKey(KeyCode key) => s_keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_keys.Contains(key) && !s_keysPrev.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !s_keys.Contains(key) && s_keysPrev.Contains(key);
-        public static int touchCount => s_mouse ? 1 : 0;
     }
-
-    public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer }
 
     public static class Application
     {
@@ -576,10 +544,7 @@ namespace UnityEngine
             }
         }
         public static int targetFrameRate { get; set; } = -1;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
         public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); }
-        public static void Quit() { EngineHost.quitRequested = true; Debug.Log("Application.Quit"); }
     }
 
     public static class Debug
@@ -608,19 +573,16 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
-        public static float dpi => 400f;
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
-    public struct Scene { public int buildIndex; public string name; }
     public static class SceneManager
     {
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => EngineHost.pendingLoads.Add((sceneBuildIndex, mode));
-        public static Scene GetActiveScene() => new Scene { buildIndex = EngineHost.activeScene, name = "Scene" + EngineHost.activeScene };
     }
 }
 

@@ -28,11 +28,8 @@ namespace UnityEngine
         static bool mouseHeld;
 
         internal static float levelLoadTime;
-        internal static int activeScene;
-        internal static bool quitRequested;
         /// <summary>True while a scene builder runs: Awake and OnEnable wait until it has set the fields.</summary>
         public static bool building { get; private set; }
-        public static bool QuitRequested => quitRequested;
 
         public static void RegisterScene(int index, Action builder) => builders[index] = builder;
 
@@ -43,7 +40,6 @@ namespace UnityEngine
             {
                 foreach (var go in SceneObjects().Where(g => g.transform.parent == null && !g.m_dontDestroy).ToList()) DestroyNow(go);
                 levelLoadTime = Time.time;
-                activeScene = index;
             }
             if (!builders.TryGetValue(index, out var build)) { Debug.LogError("Scene " + index + " is not registered"); return; }
             int first = allObjects.Count;

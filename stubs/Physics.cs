@@ -135,7 +135,6 @@ namespace UnityEngine
         /// <summary>Names a layer, as a project's settings do.</summary>
         public static void SetLayerName(int layer, string name) => names[layer] = name;
         public static int NameToLayer(string name) => Array.IndexOf(names, name);
-        public static string LayerToName(int layer) => names[layer] ?? "";
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
