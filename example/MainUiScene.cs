@@ -159,7 +159,6 @@ public static class MainUiScene
         ui.rect_crossPromoSquare = Kit.Ui<RectTransform>("CrossPromoSquare", end);
         ui._endCoinsRewoard = multiply.gameObject;
         ui._doubleCoins = doubleCoins.gameObject;
-        ui._shopGetCOINS = Kit.Obj("ShopGetCoinsLink", root); // the shop's video button lives in scene 2
         ui._recive = revive.gameObject;
         ui._skipbutton = (GameObject)Kit.Get(death, "skipGameObject");
         Kit.Fill(ui);
@@ -169,7 +168,6 @@ public static class MainUiScene
         {
             gm._endCoinsRewoard = ui._endCoinsRewoard;
             gm._doubleCoins = ui._doubleCoins;
-            gm._shopGetCOINS = ui._shopGetCOINS;
             gm._recive = ui._recive;
         }
     }

@@ -23,13 +23,15 @@ public static class Program
         }
     }
 
-    /// <summary>Registers the scenes, loads the Loader scene and runs its first frame.</summary>
+    /// <summary>Registers the scenes, loads the Loader scene and runs its first frame, then a second
+    /// more so that the scenes it loads wake, start and settle before the first command.</summary>
     public static void Start()
     {
         Kit.NameLayers();
         Scenes.Register();
         EngineHost.LoadScene(0);
         Run(1);
+        Run(60);
     }
 
     public static void Run(int frames)
@@ -54,8 +56,8 @@ public static class Program
         }
     }
 
-    /// <summary>Clicks the active Button, Toggle or EventTrigger of the GameObject named so, as a touch would.</summary>
-    /// <summary>"NAME k" clicks the k-th (from 0) of several active objects of that name.</summary>
+    /// <summary>Clicks the active Button, Toggle or EventTrigger of the GameObject named so, as a touch would;
+    /// "NAME k" clicks the k-th (from 0) of several active objects of that name.</summary>
     public static bool Click(string name)
     {
         var parts = name.Split(' ');

@@ -18,7 +18,15 @@ public static class ShopScene
         Kit.Set(shop, "t_ButtonTabsParent", Kit.Ui<RectTransform>("ShopTabs", screen));
         Kit.Set(shop, "t_ContentTabsParent", Kit.Ui<RectTransform>("ShopContents", screen));
         Kit.Button("CloseShopButton", screen, () => shop.Show_ShopScreen(false));
-        Kit.Label("EarnCoinsWithAdText", Kit.Button("EarnCoinsWithAdButton", screen, shop.OnClickEarnMoneyWithAds).transform, "+250");
+        var earnCoins = Kit.Button("EarnCoinsWithAdButton", screen, shop.OnClickEarnMoneyWithAds).gameObject;
+        Kit.Label("EarnCoinsWithAdText", earnCoins.transform, "+250");
+        // UIManager (scene 1, built before this one) shows and hides it by video, as the double-coins button.
+        earnCoins.SetActive(false);
+        if (MainUiScene.uiManager != null)
+        {
+            Object.Destroy(MainUiScene.uiManager._shopGetCOINS); // Kit.Fill's placeholder
+            MainUiScene.uiManager._shopGetCOINS = WorldScene.gameManager._shopGetCOINS = earnCoins;
+        }
         BuyButton("UnlockButton", screen);
         BuyButton("BuyButton", screen).gameObject.SetActive(false);
         // The badge sits on the start screen's shop button (scene 1, built before this one).

@@ -12,12 +12,11 @@ public static class Play
         for (int i = 0; i < grips; i++) Do("press;wait 1.55;release;wait 0.6");
     }
 
-    /// <summary>Starts the game as the start does, and lets the scenes load and settle.</summary>
+    /// <summary>Starts the game as the start does, with the scenes loaded and settled.</summary>
     public static void Launch()
     {
         Debug.logToConsole = false;
         Program.Start();
-        Program.Run(60);
     }
 
     /// <summary>Runs input commands, ';' between them, as the start reads them.</summary>

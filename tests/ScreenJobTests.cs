@@ -251,6 +251,7 @@ public class ScreenJobTests
             EditSave(s => s.i_Coins = 3000);
             Play.Launch();
             Play.Do("click ShopButton;click SkinButton(Clone) 1");
+            Assert.Null(Play.Find("EarnCoinsWithAdButton")); // no video is known to be ready before a race on a first launch
             Assert.True(Clothes("Liam_Hoodie").activeSelf);
             Assert.NotNull(Play.Find("BuyButton"));
             Assert.Equal("1000", Play.Text("BuyButtonPrice"));
