@@ -1,4 +1,4 @@
-// Scene 0: the Loader scene. Order matters: SdkSystem's Awake logs in through MarReceive.Instance.
+// Scene 0: the Loader scene.
 using UnityEngine;
 
 public static class LoaderScene

@@ -263,8 +263,8 @@ public class MarReceive : MonoBehaviour
     {
         // A synchronous JNI query on the current activity. Failures surface as exceptions, which
         // SdkSystem's wrappers turn into false.
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         bool flag = jo.Call<bool>("getBigNativeFlag");
         return flag;
     }
@@ -274,10 +274,10 @@ public class MarReceive : MonoBehaviour
     /// <returns></returns>
     public bool getIntersFlag()
     {
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 
 
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
         bool flag = jo.Call<bool>("getIntersFlag");
 
@@ -289,10 +289,10 @@ public class MarReceive : MonoBehaviour
     /// <returns></returns>
     public bool getVideoFlag()
     {
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 
 
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
         bool flag = jo.Call<bool>("getVideoFlag");
 
@@ -330,8 +330,8 @@ public class MarReceive : MonoBehaviour
     /// <returns></returns>
     public bool isSupportExit()
     {
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         bool flag = jo.Call<bool>("isSupportExit");
 
         return flag;
@@ -340,10 +340,10 @@ public class MarReceive : MonoBehaviour
     public void SendMessageToAndroid(int Type, string msg)
     {
         // 构造java类
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 
 
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
         //调用安卓方法，第一个字符串表示Android中方法的名字
         jo.Call("ReciveMessageFromUnity", Type, msg);
@@ -355,8 +355,8 @@ public class MarReceive : MonoBehaviour
     /// <returns></returns>
     public string getChannelName()
     {
-        AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+        using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         // This method name must also match the Java side exactly.
         string flag = jo.Call<string>("reqeustChannelValue");
         return flag;

@@ -53,13 +53,13 @@ public class SC_AbTestingManager : MonoBehaviour
   
     IEnumerator GetRemoteAbTestCoroutine()
     {
-        UnityWebRequest www = UnityWebRequest.Get("http://203.0.113.10/cableswing/abtest/abtesting.csv");
+        using UnityWebRequest www = UnityWebRequest.Get("http://203.0.113.10/cableswing/abtest/abtesting.csv");
         yield return www.SendWebRequest();
 
         string[] pages = "http://203.0.113.10/cableswing/abtest/abtesting.csv".Split('/');
         int page = pages.Length - 1;
 
-        if (www.isNetworkError)
+        if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(pages[page] + ": Error: " + www.error);
         }

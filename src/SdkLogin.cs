@@ -8,13 +8,15 @@ public class SdkLogin : LoginListener
 
     private static SdkLogin instance;
     /// <summary>
-    /// Created lazily on first access, which also registers the listener and starts a login.
+    /// Created lazily on first access, as a component of its own kept across scene loads, which
+    /// also registers the listener and starts a login.
     /// </summary>
     public static SdkLogin Instance { 
 
 		get {
 			if (instance == null) {
-				instance = new SdkLogin ();
+				instance = new GameObject ("SdkLogin").AddComponent<SdkLogin> ();
+				DontDestroyOnLoad (instance.gameObject);
 				instance.Init ();
 			}
 			return instance;

@@ -18,13 +18,13 @@ public class SdkSystem : ADListener
     void Awake()
     {
         instance = this;
-        var loginInstance = SdkLogin.Instance;
     }
 
     void Start()
     {
         // Done in Start so that MarReceive.Instance has already been set by MarReceive's Awake
         // when both are in the loaded scene.
+        var loginInstance = SdkLogin.Instance;
         MarReceive.Instance.initADListener(this);
 		
         DontDestroyOnLoad (this);

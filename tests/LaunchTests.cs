@@ -20,6 +20,7 @@ public class LaunchTests
             Play.Launch();
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Save.s")));
             Assert.True(MarReceive.Instance.isLogin);
+            Assert.NotNull(((Component)Kit.Get(MarReceive.Instance, "loginListener")).gameObject);
             Assert.NotNull(SC_AbTestingManager.s_testing_value);
             Assert.Equal(3, ((Transform)Kit.Get(Object.FindObjectOfType<LevelManager>(), "levelContainer")).childCount);
             Assert.True(EndLevel.Instance.transform.position.z > PatternManager.Instance.firstGripPosition.z);
@@ -32,6 +33,14 @@ public class LaunchTests
         {
             Play.Launch();
             Assert.NotNull(Play.Find("DailyMissionOkButton"));
+        });
+        Sandbox.Run(() =>
+        {
+            Debug.logToConsole = false;
+            Kit.Add<SdkSystem>("SdkSystem");
+            Kit.Add<MarReceive>("MarReceive");
+            Program.Run(2);
+            Assert.True(MarReceive.Instance.isLogin);
         });
     }
 
