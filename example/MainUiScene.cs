@@ -36,7 +36,7 @@ public static class MainUiScene
         var tap = Kit.Ui<TapToPlay>("TapToPlay", hud);
         Kit.Set(tap, "_tapToPlay", tap.gameObject.AddComponent<Animator>());
         var tapText = Kit.Label("TapToPlayText", tap.transform);
-        Kit.Set(tapText.gameObject.AddComponent<PlayAnimationCurve>(), "textToBlink", tapText);
+        Kit.Set(Kit.Set(tapText.gameObject.AddComponent<PlayAnimationCurve>(), "textToBlink", tapText), "curve", AnimationCurve.Linear(0, 0, 1, 1));
         var rank = Kit.Ui<PlayerRank>("PlayerRank", hud);
         rank.Curve = bump;
         Kit.Set(rank, "playerPosition", Kit.Label("PlayerRankText", rank.transform));
@@ -99,8 +99,8 @@ public static class MainUiScene
         wheel.CoinValueYellow = 50;
         wheel.CoinValueBlue = 250;
         wheel.SpinButton = Kit.Button("SpinButton", popup, wheel.SelectRandomReward);
-        // The code shows its SpinAgainButton only after a skin; the choices panel (nothanks) fades
-        // in after every first spin, so it holds the second spin and No thanks.
+        // The code shows its SpinAgainButton after every first spin; the choices panel (nothanks)
+        // fades in then too, with a second spin of its own and No thanks.
         wheel.SpinAgainButton = Kit.Button("SkinSpinAgainButton", popup, wheel.Success);
         var choices = Kit.Ui<Image>("WheelChoices", popup);
         wheel.nothanks = choices.transform;

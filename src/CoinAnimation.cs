@@ -43,6 +43,7 @@ public class CoinAnimation : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.B))
         {
+            StopAllCoroutines();
             StartCoroutine(CoinMoveAnimation());
         }
     }
@@ -50,7 +51,8 @@ public class CoinAnimation : MonoBehaviour
     public static void LaunchCoinAnimation()
     {
         // Needs Instance from Awake and the pool from Start; before Start the coin list is still
-        // null.
+        // null. The previous launch's coroutines are stopped first, since the pool is reused.
+        Instance.StopAllCoroutines();
         Instance.StartCoroutine(Instance.CoinMoveAnimation());
     }
 

@@ -24,13 +24,17 @@ public class CoinFollow : MonoBehaviour
 
     void Start()
     {
-        // The handler is added here and never removed, so it remains attached after this object is
-        // destroyed.
+        // The handler is added here and removed in OnDestroy.
         GameManager.OnCoinPickupOccured += PlayPickupAnimation;
 
         t_CoinParent.gameObject.SetActive(false);
         _image = GetComponentInChildren<Image>(true);
         _txt = GetComponentInChildren<Text>(true);
+    }
+
+    void OnDestroy()
+    {
+        GameManager.OnCoinPickupOccured -= PlayPickupAnimation;
     }
 
     void Update()

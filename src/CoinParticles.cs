@@ -8,9 +8,13 @@ public class CoinParticles : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Subscribes to a static event and never unsubscribes, so the event keeps a reference to
-        // this object even after it is destroyed.
+        // Subscribes to a static event, and unsubscribes in OnDestroy.
         Coin.OnPicked += PlayPoufAnimation;
+    }
+
+    void OnDestroy()
+    {
+        Coin.OnPicked -= PlayPoufAnimation;
     }
 
     void PlayPoufAnimation(Coin c)

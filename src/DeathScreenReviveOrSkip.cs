@@ -155,8 +155,8 @@ public class DeathScreenReviveOrSkip : MonoBehaviour
 
 			// Показан ролик или нет
 			if (isComplete) {
-				// Only a fully watched video revives the player.
-				Revive ();
+				// Only a fully watched video runs the planned action: Revive or SkipLevel.
+				plannedAction ();
 			}
 		});
 

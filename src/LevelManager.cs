@@ -60,6 +60,9 @@ public class LevelManager : MonoBehaviour
     {
       Destroy(levelContainer.GetChild(i).gameObject);
     }
+    // Destroy waits for the end of the frame: the old level leaves the container now, so the new
+    // level's coin waypoints are counted alone.
+    levelContainer.DetachChildren();
   }
 
   /// <summary>

@@ -268,14 +268,14 @@ public class MainCharacter : Character
         else
         {
             // Sweeps from last frame's position to the current one so a fast move cannot skip
-            // through an obstacle collider. On the first hit that has an Obstacle, the character
+            // through an obstacle collider. On the nearest hit that has an Obstacle, the character
             // is snapped back to that contact point.
             RaycastHit[] hits = Physics.RaycastAll(previousFramePosition, transform.position - previousFramePosition,
                                                    (transform.position - previousFramePosition).magnitude,
                                                    LayerMask.GetMask("Environement"));
             if (hits.Length > 0)
             {
-                var linqHits = hits.ToList();
+                var linqHits = hits.OrderBy(h => h.distance).ToList();
                 foreach (var element in linqHits)
                 {
                     if (element.collider.GetComponent(typeof(Obstacle)))
@@ -699,7 +699,7 @@ public class MainCharacter : Character
 		else
 		{
             yield return new WaitForSeconds(f_timer_bounce_swing + 0.2f - Time.timeSinceLevelLoad);
-            if (DoAction == DoActionFly)
+            if (DoAction == DoActionFly && NearestGrip)
             {
                 SetModeSwing(NearestGrip, IsPlayerGoingClockWise(NearestGrip));
             }
@@ -1113,9 +1113,9 @@ public class MainCharacter : Character
     // Return the current boost tier read in the inspector
     private int GetImpulseBoostTier(float currentImpulse)
     {
-        // Turns the stacked bonus into a tier number. 15 gives 1 and 45 gives 3. Tiers above 3
-        // have no case in PlaySpeedEffect except 4, which the speed boost uses.
-        return Mathf.RoundToInt(currentImpulse / impulseBonus);
+        // Turns the stacked bonus into a tier number. 15 gives 1 and 45 gives 3. Higher stacks stay
+        // at 3: PlaySpeedEffect has no case above 3 but 4, which only the speed boost uses.
+        return Mathf.Min(Mathf.RoundToInt(currentImpulse / impulseBonus), 3);
     }
 
     // Stop the current particle and the coroutine before plays the new one

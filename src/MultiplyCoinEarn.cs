@@ -25,7 +25,7 @@ public class MultiplyCoinEarn : MonoBehaviour
             new Multiplicateur() { MultiplyLetter = "三倍奖励", MultiplyNumber = 3, Luck = 0.2f }
         );
         Li_Multiplicateur.Add(
-            new Multiplicateur() { MultiplyLetter = "四倍奖励", MultiplyNumber = 5, Luck = 0.1f }
+            new Multiplicateur() { MultiplyLetter = "五倍奖励", MultiplyNumber = 5, Luck = 0.1f }
         );
     }
     private List<Multiplicateur> Li_Multiplicateur= new List<Multiplicateur>();

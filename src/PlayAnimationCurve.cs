@@ -20,8 +20,8 @@ public class PlayAnimationCurve : MonoBehaviour
 
     void Update()
     {
-        // PingPong fades alpha from 0 to 1 and back every 2 s, e.g. Time.time 1.5 gives 0.5.
-        _col_text.a = Mathf.PingPong(Time.time, 1f);
+        // PingPong runs the curve from 0 to 1 and back every 2 s, e.g. Time.time 1.5 reads it at 0.5.
+        _col_text.a = curve.Evaluate(Mathf.PingPong(Time.time, 1f));
         textToBlink.color = _col_text;
     }
 }

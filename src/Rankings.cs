@@ -154,14 +154,12 @@ public class Rankings : MonoBehaviour
         //Makes sure all AI members that are still playing are updated and ordered correctly
         if (rankingsPlaying.Count > 0)
         {
-            // Rivals are appended to the finished list in the order they are found, so the
-            // finished list keeps crossing order across frames.
-            var finished = rankingsPlaying.Where(x => x.ai.HasFinished).ToList();
+            // Rivals that finished in the same frame are appended furthest first, so the finished
+            // list keeps crossing order across frames.
+            //Arrange finished players in correct order
+            var finished = rankingsPlaying.Where(x => x.ai.HasFinished).OrderByDescending(o => o.ai.transform.position.z).ToList();
             foreach (var fi in finished)
             {
-                //Arrange finished players in correct order
-                finished = finished.OrderByDescending(o => o.ai.transform.position.z).ToList();
-
                 //Remove from playing
                 rankingsPlaying.Remove(fi);
 

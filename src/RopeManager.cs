@@ -114,6 +114,8 @@ public class RopeManager : MonoBehaviour
        
 
         ResetRopeSkinMaterialProperties(mRopeSkin.ropeMaterial);
+        // The copy that the previous skin got through the material getter below is released.
+        Destroy(_rope_line_renderer.material);
         _rope_line_renderer.material = mRopeSkin.ropeMaterial;
         _rope_line_renderer.widthCurve = mRopeSkin.RopeWidth;
         _rope_line_renderer.widthMultiplier = mRopeSkin.RopeWidthMultiplier;
@@ -128,15 +130,21 @@ public class RopeManager : MonoBehaviour
 
             Debug.Log("RopeAnimated");
             _rope_line_renderer.textureMode = LineTextureMode.Tile;
-            IsAnimated = true;
+            // Only the player's rope scrolls, so a rival's skin leaves the scroll state alone.
+            if (_rope_line_renderer == ropeLineRenderer)
+            {
+                IsAnimated = true;
 
-            currentRopeSpeedOffset = mRopeSkin.offsetSpeed;
-            currentOffsetDirectionX = mRopeSkin.offsetDirection.x;
-            currentOffsetDirectionY = mRopeSkin.offsetDirection.y;
+                currentRopeSpeedOffset = mRopeSkin.offsetSpeed;
+                currentOffsetDirectionX = mRopeSkin.offsetDirection.x;
+                currentOffsetDirectionY = mRopeSkin.offsetDirection.y;
+            }
 
         }
         else
         {
+            if (_rope_line_renderer == ropeLineRenderer)
+                IsAnimated = false;
 
             if (mRopeSkin.lineRenderertextureMode == RopeSkin.LineRendererTextureMode.Stretch)
             {

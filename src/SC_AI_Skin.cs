@@ -37,9 +37,8 @@ using UnityEngine;
 
 		//For the Upper Body
 		Transform upperbodypart = transform.Find("Liam").Find("Liam").Find("_UpperBody");
-		// Starts at 1, so child 0 is never shown, and with a single child no upper body part is
-		// active.
-		int numberOfUpperBodyPartsInMesh = Random.Range(1, upperbodypart.childCount);
+		// As for the head, exactly one upper body child is shown.
+		int numberOfUpperBodyPartsInMesh = Random.Range(0, upperbodypart.childCount);
 		for(int i=0; i < upperbodypart.childCount; i++)
 		{
 		 	if(i == numberOfUpperBodyPartsInMesh)

@@ -58,10 +58,10 @@ public class SC_DailyMission : MonoBehaviour
         if (_b_Open)
         {
             //On appelle un reflesh du daily mission, au cas où le jour a changé
-            if(SC_SaveManager.saveContainer.missionsProgression.i_DayOfLastMissionStart != System.DateTime.Now.Day)
+            if(SC_SaveManager.saveContainer.missionsProgression.i_DayOfLastMissionStart != (System.DateTime.Today - System.DateTime.MinValue).Days)
             {
-                // If the saved day of month differs from today, the three missions are rebuilt
-                // before the screen shows.
+                // If the saved day differs from today, the three missions are rebuilt before the
+                // screen shows.
                 InitDailyMissions();
             }
 
@@ -173,9 +173,9 @@ public class SC_DailyMission : MonoBehaviour
 
     private void InitDailyMissions()
     {
-        // Only the day of month is compared, so a new set is drawn whenever it differs from the
-        // saved one.
-        if (SC_SaveManager.saveContainer.missionsProgression.i_DayOfLastMissionStart != System.DateTime.Now.Day)
+        // Days are counted from DateTime.MinValue, so a new set is drawn whenever the saved day
+        // differs from today, in any month.
+        if (SC_SaveManager.saveContainer.missionsProgression.i_DayOfLastMissionStart != (System.DateTime.Today - System.DateTime.MinValue).Days)
         {
             List<int> randomMissionsIDs = getRandomMissionsIDs();
             MissionDescription md1 = list_missions.missionDescriptions[randomMissionsIDs[0]].CloneMission();
@@ -190,7 +190,7 @@ public class SC_DailyMission : MonoBehaviour
             li_Sc_Missions[2].Init(md3);
 
             SC_SaveManager.saveContainer.missionsProgression.ClearMissions();
-            SC_SaveManager.saveContainer.missionsProgression.i_DayOfLastMissionStart = System.DateTime.Now.Day;
+            SC_SaveManager.saveContainer.missionsProgression.i_DayOfLastMissionStart = (System.DateTime.Today - System.DateTime.MinValue).Days;
             // Saved IDs are indices into list_missions.missionDescriptions. The else branch
             // reloads them by index, so reordering that array changes which missions a save
             // restores.
@@ -240,12 +240,13 @@ public class SC_DailyMission : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs every frame. At 13:20:45 this gives 11, 40 and 15.
+    /// Runs every frame: the time left until midnight. At 13:20:45 this gives 10, 39 and 15.
     /// </summary>
     void UpdateTime() {
-        hour = (24 - System.DateTime.Now.Hour).ToString("00");
-        minute = (60 - System.DateTime.Now.Minute).ToString("00");
-        second = (60 - System.DateTime.Now.Second).ToString("00");
+        System.TimeSpan left = System.DateTime.Today.AddDays(1) - System.DateTime.Now;
+        hour = left.Hours.ToString("00");
+        minute = left.Minutes.ToString("00");
+        second = left.Seconds.ToString("00");
 
         // Text 2 is used as a format string taking hour, minute and second as {0}, {1} and {2}.
         SubtitleDailyMission.text = string.Format(SC_LanguageManager.GetText(2), hour, minute, second);

@@ -34,9 +34,9 @@ public class SC_DailyReward : MonoBehaviour
          // TryShowDailyReward open the screen.
          if (SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward == -1)
          {
-            // Only the day of the month is stored, e.g. 31 then 1, so any different day number
-            // counts as a new day.
-            SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward = System.DateTime.Now.AddDays(-1).Day;
+            // Days are counted from DateTime.MinValue, so any different day number counts as a
+            // new day, in any month.
+            SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward = (System.DateTime.Today - System.DateTime.MinValue).Days - 1;
             SC_SaveManager.Save();
          }
     }
@@ -52,15 +52,15 @@ public class SC_DailyReward : MonoBehaviour
         //First Day push
         if (SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward == -1)
         {
-            SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward = System.DateTime.Now.AddDays(-1).Day;
+            SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward = (System.DateTime.Today - System.DateTime.MinValue).Days - 1;
             SC_SaveManager.Save();
             return;
         }
 
         //A day has passed since the player got his reward.
-        if (SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward != System.DateTime.Now.Day)
+        if (SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward != (System.DateTime.Today - System.DateTime.MinValue).Days)
         {
-            SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward = System.DateTime.Now.Day;
+            SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward = (System.DateTime.Today - System.DateTime.MinValue).Days;
 
             SC_SaveManager.saveContainer.dailyRewardProgression.i_current_reward_step++;
             _b_GiveNewReward = true;   
@@ -149,7 +149,7 @@ public class SC_DailyReward : MonoBehaviour
     public void TryShowDailyReward()
     {
         // The same day number as the last reward means today's reward was already handled.
-        if (SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward == System.DateTime.Now.Day)
+        if (SC_SaveManager.saveContainer.dailyRewardProgression.i_DayOfLastDailyReward == (System.DateTime.Today - System.DateTime.MinValue).Days)
             return;
 
         ShowDailyReward(true);

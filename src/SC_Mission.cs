@@ -143,6 +143,13 @@ public class SC_Mission : MonoBehaviour
         }
     }
 
+    // A row destroyed before its mission completes stops counting.
+    private void OnDestroy()
+    {
+        if (currentMission != null && !currentMission.b_isCompleted)
+            UnSubscribeToEvents();
+    }
+
     /// <summary>
     /// Must mirror SubscribeToEvents case for case, or handlers stay attached.
     /// </summary>
@@ -268,7 +275,7 @@ public class SC_Mission : MonoBehaviour
             yield return new WaitForSeconds(0.25f);
             if (SC_SaveManager.saveContainer.b_vibrationsOn)
             {
-                MMVibrationManager.Haptic(HapticTypes.Failure);
+                MMVibrationManager.Haptic(HapticTypes.Success);
             }
             CoinAnimation.LaunchCoinAnimation();
             // Coins are saved by CollectCoins; this Save stores the completion flag.

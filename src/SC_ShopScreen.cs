@@ -358,6 +358,7 @@ public class SC_ShopScreen : MonoBehaviour
 				if(_b_attribute_skin)
                 {
 					SC_SaveManager.saveContainer.shop.s_normal_clothes = _skin_button.cl_buyable_item.s_unique_name;
+					SC_SaveManager.saveContainer.shop.b_is_wearing_special_clothes = false;
 				}
 				break;
 			case SO_Shop.CL_BuyableItem.e_buyableType.head_accessories:
@@ -368,6 +369,7 @@ public class SC_ShopScreen : MonoBehaviour
 				if(_b_attribute_skin)
                 {
 					SC_SaveManager.saveContainer.shop.s_head_accessory = _skin_button.cl_buyable_item.s_unique_name;
+					SC_SaveManager.saveContainer.shop.b_is_wearing_special_clothes = false;
 				}
 				break;
 			case SO_Shop.CL_BuyableItem.e_buyableType.special_clothes:
@@ -378,6 +380,7 @@ public class SC_ShopScreen : MonoBehaviour
 				if(_b_attribute_skin)
                 {
 					SC_SaveManager.saveContainer.shop.s_special_clothes = _skin_button.cl_buyable_item.s_unique_name;
+					SC_SaveManager.saveContainer.shop.b_is_wearing_special_clothes = true;
 				}
 				break;
 			case SO_Shop.CL_BuyableItem.e_buyableType.rope_accessories:

@@ -280,13 +280,15 @@ public class UIManager : MonoBehaviour
             SC_ShopScreen.Instance.UpdateNotificationIcon();
             txt_RaceStartScreen.text = SC_LanguageManager.GetText(50) + " " + SC_SaveManager.saveContainer.i_levels;
 
-            // Stopping by name does not match this coroutine, which is started with an enumerator.
-            StopCoroutine("ChangeWheelCountWithDelay");
-            StartCoroutine(ChangeWheelCountWithDelay(0.5f, txt_WheelCountStartScreen));
+            // The earlier count still waiting is stopped, so one count at a time hides and pops the panel.
+            if (wheelCountCoroutine != null) StopCoroutine(wheelCountCoroutine);
+            wheelCountCoroutine = StartCoroutine(ChangeWheelCountWithDelay(0.5f, txt_WheelCountStartScreen));
             SdkSystem.Instance.ShowBanner("1"); //展示横幅广告
            
         }
     }
+
+    Coroutine wheelCountCoroutine;
 
     IEnumerator ChangeWheelCountWithDelay(float _f, Text _txt)
     {
@@ -325,12 +327,11 @@ public class UIManager : MonoBehaviour
 
     public void OnclickOpenFacebookPage()
     {
-        // StopCoroutine with a freshly made enumerator does not match a running instance, so these
-        // calls do not cancel an earlier open.
-        StopCoroutine(OpenFacebookPage());
-        StopCoroutine(OpenInstagramPage());
+        // Started and stopped by name, so a new tap cancels an earlier open and its web fallback.
+        StopCoroutine("OpenFacebookPage");
+        StopCoroutine("OpenInstagramPage");
 
-        StartCoroutine(OpenFacebookPage());
+        StartCoroutine("OpenFacebookPage");
     }
 
     bool leftAppFacebook = false;
@@ -357,10 +358,10 @@ public class UIManager : MonoBehaviour
 
     public void OnclickOpenInstagramPage()
     {
-        StopCoroutine(OpenFacebookPage());
-        StopCoroutine(OpenInstagramPage());
+        StopCoroutine("OpenFacebookPage");
+        StopCoroutine("OpenInstagramPage");
 
-        StartCoroutine(OpenInstagramPage());
+        StartCoroutine("OpenInstagramPage");
     }
 
     bool leftAppInstagram = false;

@@ -104,8 +104,9 @@ public class WheelOfFortuneManager : MonoBehaviour
     private void RewardSkinSetup()
     {
         // The loop does not stop at the first match, so the last Buyable skin on store page 3
-        // becomes the prize. skinbutton is only cleared in UnlockSkin, so a skin kept from an
-        // earlier opening also counts as found.
+        // becomes the prize. skinbutton is cleared first, so a skin bought since an earlier
+        // opening is not offered again.
+        skinbutton = null;
         SC_SkinButton[] b = SC_ShopScreen.Instance.store_pages[3].skin_buttons;
         foreach (SC_SkinButton a in b)
         { 
@@ -277,6 +278,7 @@ public class WheelOfFortuneManager : MonoBehaviour
             {
                 corout = StartCoroutine(UIManager.Instance.ObjectEnableAndFadeIn(1f, 1f, nothanks));
                 SpinButton.gameObject.SetActive(false);
+                SpinAgainButton.gameObject.SetActive(true);
             }
 
             if (!secondSpin)

@@ -3,6 +3,6 @@ using UnityEngine;
 [CreateAssetMenu(menuName = "WinLoss Sprites")]
 public class WinLossColors : ScriptableObject
 {
-    public Sprite winColor { get; private set; }
-    public Sprite lossColor { get; private set; }
+    [field: SerializeField] public Sprite winColor { get; private set; }
+    [field: SerializeField] public Sprite lossColor { get; private set; }
 }

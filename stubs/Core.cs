@@ -316,6 +316,7 @@ namespace UnityEngine
         public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
         public void SetSiblingIndex(int index) { if (m_parent == null) return; m_parent.m_children.Remove(this); m_parent.m_children.Insert(Math.Min(index, m_parent.m_children.Count), this); }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public void DetachChildren() { foreach (var child in m_children.ToArray()) child.SetParent(null); }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)

@@ -1,3 +1,6 @@
+using System;
+using Object = UnityEngine.Object;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -74,6 +77,63 @@ public class RuleTests
             Assert.Same(grips[1], Call(player, "GetCurrentGrip"));
             MainCharacter.inRangeGrips.Remove(grips[0]);
             Assert.Same(grips[1], Call(player, "GetCurrentGrip"));
+        });
+    }
+
+    [Fact]
+    public void Good_releases_past_the_third_keep_the_top_boost_effect_and_the_field_of_view_comes_back()
+    {
+        Sandbox.NewSave();
+        Sandbox.Run(() =>
+        {
+            Play.Launch();
+            var player = MainCharacter.Instance;
+            Kit.Set(player, "ropeSpeed", 10f);
+            for (int i = 0; i < 4; i++) Call(player, "GetImpulse", 30f);
+            Program.Run(24);
+            Call(player, "GetImpulse", 30f);
+            Program.Run(240);
+            Assert.Equal(60f, Camera.main.fieldOfView);
+        });
+    }
+
+    [Fact]
+    public void Walkable_platform_keeps_the_heading_of_the_player_who_lands_on_it()
+    {
+        Sandbox.NewSave();
+        Sandbox.Run(() =>
+        {
+            Play.Launch();
+            var player = MainCharacter.Instance;
+            player.transform.rotation = Quaternion.Euler(0, 30, 0);
+            var platform = Kit.Add<walkablePlatformManager>("Platform");
+            Kit.Obj("Floor", platform.transform);
+            Call(platform, "OnTriggerEnter", player.GetComponent<Collider>());
+            Assert.True(player.isRunning);
+            Assert.Equal(30f, player.transform.eulerAngles.y, 1);
+        });
+    }
+
+    static IEnumerable<Delegate> Handlers(Type type, object target) => type
+        .GetFields(BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+        .Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType) && (f.IsStatic || target != null))
+        .Select(f => (Delegate)f.GetValue(f.IsStatic ? null : target)).Where(d => d != null).SelectMany(d => d.GetInvocationList());
+
+    [Fact]
+    public void Destroyed_coin_counter_coin_particles_and_mission_rows_let_go_of_the_game_events()
+    {
+        Sandbox.NewSave();
+        Sandbox.Run(() =>
+        {
+            Play.Launch();
+            Play.Do("click DailyMissionsButton;click DailyMissionOkButton");
+            var gone = new Component[] { Object.FindObjectOfType<CoinFollow>(), Object.FindObjectOfType<CoinParticles>() }
+                .Concat(SC_DailyMission.instance.li_Sc_Missions).ToArray();
+            foreach (var c in gone) Object.Destroy(c);
+            Program.Run(1);
+            var handlers = Handlers(typeof(Coin), null).Concat(Handlers(typeof(GameManager), null))
+                .Concat(Handlers(typeof(MainCharacter), MainCharacter.Instance)).Concat(Handlers(typeof(SC_ShopScreen), SC_ShopScreen.Instance));
+            Assert.DoesNotContain(handlers, d => gone.Contains(d.Target));
         });
     }
 }

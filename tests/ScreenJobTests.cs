@@ -54,7 +54,8 @@ public class ScreenJobTests
     }
 
     static int Coins => GameManager.Instance.currentCoins;
-    static int Yesterday => DateTime.Now.AddDays(-1).Day;
+    static int Today => (DateTime.Today - DateTime.MinValue).Days;
+    static int Yesterday => Today - 1;
 
     // ---- 6 Wheel of fortune ----
 
@@ -74,6 +75,7 @@ public class ScreenJobTests
             UnityEngine.Random.InitState(5); // the first draw lands on the green sector (100 coins)
             Play.Do("click SpinButton");
             Assert.True(Play.Until(() => Play.Find("WheelNoThanksButton") != null, 6));
+            Assert.NotNull(Play.Find("SkinSpinAgainButton"));
             Assert.True(Play.Until(() => Coins == coins + 100, 2));
             Assert.Equal(coins + 100, Play.Save.i_Coins);
             Play.Do("click WheelNoThanksButton");
@@ -127,7 +129,7 @@ public class ScreenJobTests
             Assert.Equal(new[] { "+50", "+75", "+100", "+150", "+250" },
                 new[] { "Day1CoinsDone", "Day2Coins", "Day3Coins", "Day4Coins", "Day5Coins" }.Select(Play.Text));
             Assert.Equal(0, Play.Save.dailyRewardProgression.i_current_reward_step);
-            Assert.Equal(DateTime.Now.Day, Play.Save.dailyRewardProgression.i_DayOfLastDailyReward);
+            Assert.Equal(Today, Play.Save.dailyRewardProgression.i_DayOfLastDailyReward);
             Assert.Equal(coins + 50, Coins);
             Assert.Equal(coins + 50, Play.Save.i_Coins);
             Play.Do("click DailyRewardButton");
@@ -184,14 +186,15 @@ public class ScreenJobTests
             EditSave(s =>
             {
                 s.b_isFirstLaunch = false;
-                s.missionsProgression.i_DayOfLastMissionStart = DateTime.Now.Day;
+                s.missionsProgression.i_DayOfLastMissionStart = Today;
                 s.missionsProgression.missionsArray = new[] { (10, 0), (0, 1), (6, 0) }
                     .Select(m => new SaveContainer.CL_Mission { i_missionID = m.Item1, i_lastSavedProgression = m.Item2 }).ToArray();
             });
             Play.Launch();
             Assert.Equal(new[] { "参加一场比赛", "到达终点2次", "超越10名对手" }, new[] { "Mission0Name", "Mission1Name", "Mission2Name" }.Select(Play.Text));
             Assert.Equal(new[] { "0/1", "1/2", "0/10" }, new[] { "Mission0Progress", "Mission1Progress", "Mission2Progress" }.Select(Play.Text));
-            Assert.StartsWith((24 - DateTime.Now.Hour).ToString("00") + ":", Play.Text("DailyMissionCountdown"));
+            var left = TimeSpan.Parse(Play.Text("DailyMissionCountdown")[..8]) - (DateTime.Today.AddDays(1) - DateTime.Now);
+            Assert.InRange(left.TotalSeconds, -2, 1);
             Play.Do("click DailyMissionOkButton");
             Race();
             Assert.NotNull(Play.Find("Mission0Done"));
@@ -232,7 +235,7 @@ public class ScreenJobTests
             });
             Play.Launch();
             var saved = Play.Save.missionsProgression;
-            Assert.Equal(DateTime.Now.Day, saved.i_DayOfLastMissionStart);
+            Assert.Equal(Today, saved.i_DayOfLastMissionStart);
             Assert.Equal(3, saved.missionsArray.Select(m => m.i_missionID).Distinct().Count());
             Assert.All(saved.missionsArray, m => Assert.False(m.b_missionCompleted || m.i_lastSavedProgression > 0));
         });
@@ -301,6 +304,17 @@ public class ScreenJobTests
             Play.Do("click CloseShopButton");
             Assert.Equal("2", Play.Text("ShopNotificationCount"));
         });
+        Sandbox.NewSave();
+        Sandbox.Run(() =>
+        {
+            EditSave(s => s.i_Coins = 1500);
+            Play.Launch();
+            Play.Do("click ShopButton;click ShopTab(Clone) 4;click UnlockButton");
+            Assert.True(Play.Until(() => Play.Save.shop.li_special_clothes.Count == 1, 10));
+            Play.Do("click CloseShopButton");
+            Assert.True(Play.Save.shop.b_is_wearing_special_clothes);
+            Assert.Equal(Play.Save.shop.li_special_clothes[0], MainCharacter.Instance.sc_CharSkel_current.name);
+        });
     }
 
     [Fact]
@@ -319,8 +333,11 @@ public class ScreenJobTests
             Assert.True(cap != null && cap.gameObject.activeSelf);
             Play.Do("click ShopTab(Clone) 1;click SkinButton(Clone) 1");
             Assert.Equal("Salsa Dancing", ((AnimatorOverrideController)player.sc_CharSkel_current.animator.runtimeAnimatorController)["oldDancing"].name);
-            Play.Do("click ShopTab(Clone) 3;click SkinButton(Clone) 1");
+            Play.Do("click ShopTab(Clone) 3;click SkinButton(Clone) 3;wait 0.2");
+            Assert.NotEqual(Vector2.zero, rope.material.GetTextureOffset("_MainTex")); // the animated rope scrolls
+            Play.Do("click SkinButton(Clone) 1;wait 0.2");
             Assert.Equal(Color.red, rope.material.color);
+            Assert.Equal(Vector2.zero, rope.material.GetTextureOffset("_MainTex"));
             Play.Do("click ShopTab(Clone) 4;click SkinButton(Clone) 1");
             Assert.Equal("Ninja", player.sc_CharSkel_current.name);
             Assert.False(player.transform.Find("Liam").gameObject.activeSelf);

@@ -42,6 +42,16 @@ public class UiJobTests
             Assert.True(MainCharacter.Instance.transform.position.y > 50);
             Assert.Equal(1f, Time.timeScale);
         });
+        Sandbox.NewSave();
+        Sandbox.Run(() =>
+        {
+            Fall(pastHalf: true);
+            Assert.True(Play.Until(() => Play.Find("DeathScreenPanel") != null, 15));
+            DeathScreenReviveOrSkip._instance.InitButton_SkipLevel();
+            DeathScreenReviveOrSkip._instance.AdRequest();
+            Play.Do("wait 0.5");
+            Assert.Equal(1, Play.Save.i_levels);
+        });
     }
 
     [Fact]
@@ -143,6 +153,8 @@ public class UiJobTests
             Assert.Equal(1, AndroidActivityStandIn.RewardedVideoCount);
             Assert.Equal(before + coins * m, Play.Save.i_Coins);
             Assert.Equal(Play.Save.i_Coins, GameManager.Instance.currentCoins);
+            while (MultiplyCoinEarn.Multiplier != 5) MultiplyCoinEarn.RandomMultiplier();
+            Assert.Equal("五倍奖励", ((Text)Kit.Get(MultiplyCoinEarn.instance, "TxtMultiplyLetter")).text);
         });
     }
 
