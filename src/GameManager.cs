@@ -78,6 +78,12 @@ public class GameManager : MonoBehaviour
         Instance = this;
     }
 
+    // Coin.OnPicked is static, so it must not keep a destroyed GameManager.
+    void OnDestroy()
+    {
+        Coin.OnPicked -= Coin_OnPicked;
+    }
+
     void Start()
     {
         // Singletons are read in Start, not Awake, so their own Awake has already set Instance.
