@@ -265,8 +265,7 @@ public class MarReceive : MonoBehaviour
         // SdkSystem's wrappers turn into false.
         using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-        bool flag = jo.Call<bool>("getBigNativeFlag");
-        return flag;
+        return jo.Call<bool>("getBigNativeFlag");
     }
     /// <summary>
     /// 查询插屏广告是否成功加载并设置了显示间隔
@@ -279,9 +278,7 @@ public class MarReceive : MonoBehaviour
 
         using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
-        bool flag = jo.Call<bool>("getIntersFlag");
-
-        return flag;
+        return jo.Call<bool>("getIntersFlag");
     }
     /// <summary>
     /// 查询是否存在激励视频
@@ -294,10 +291,7 @@ public class MarReceive : MonoBehaviour
 
         using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
 
-        bool flag = jo.Call<bool>("getVideoFlag");
-
-
-        return flag;
+        return jo.Call<bool>("getVideoFlag");
     }
     /// <summary>
     /// 展示原生
@@ -332,9 +326,7 @@ public class MarReceive : MonoBehaviour
     {
         using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-        bool flag = jo.Call<bool>("isSupportExit");
-
-        return flag;
+        return jo.Call<bool>("isSupportExit");
     }
     //统一发送消息到Android
     public void SendMessageToAndroid(int Type, string msg)
@@ -358,8 +350,7 @@ public class MarReceive : MonoBehaviour
         using AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         // This method name must also match the Java side exactly.
-        string flag = jo.Call<string>("reqeustChannelValue");
-        return flag;
+        return jo.Call<string>("reqeustChannelValue");
     }
 
     /// <summary>

@@ -196,8 +196,8 @@ public class SdkSystem : ADListener
     {
         try
         {
-            var flag = MarReceive.Instance.getBigNativeFlag();
-            if (flag)
+            var isLoaded = MarReceive.Instance.getBigNativeFlag();
+            if (isLoaded)
             {
                 Debug.Log("SdkSystem GetBigNativeFlag: true");
                 return true;
