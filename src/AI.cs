@@ -414,8 +414,8 @@ public class AI : Character
             // example, 0.2 * 100 = 20, which lies inside 10 to 40.
             float impulse = this.lastSwingDirection.magnitude * this.airImpulse;
             impulse = Mathf.Clamp(impulse, this.minMaxAirImpulse.x, this.minMaxAirImpulse.y);
-            Vector3 airVelocity = this.lastSwingDirection.normalized * impulse;
-            this.SetModeFly(airVelocity);
+            Vector3 releaseImpulse = this.lastSwingDirection.normalized * impulse;
+            this.SetModeFly(releaseImpulse);
             return;
         }
 
@@ -554,7 +554,7 @@ public class AI : Character
         bool isBelow = nearestGrip.transform.position.y - this.transform.position.y > 0f;
         // True when the padded distance is greater than randomDistance, so grips nearer than that
         // are not attached to.
-        bool isCloseEnough = dist > this.randomDistance;
+        bool isFarEnough = dist > this.randomDistance;
         // The grip must sit higher above the ground transform than the padded rope length, so a
         // rope hanging straight down stays clear of it.
         bool aboveGround = nearestGrip.transform.position.y - ground.transform.position.y > dist;
@@ -563,11 +563,11 @@ public class AI : Character
         // grip behind skips that height test.
         if (nearestGrip.transform.position.z - this.transform.position.z > 0f || sameGrip)
         {
-            return isBelow && isCloseEnough && aboveGround;
+            return isBelow && isFarEnough && aboveGround;
         }
 
 
-        return isCloseEnough && aboveGround;
+        return isFarEnough && aboveGround;
     }
 
     private bool ShouldFly()
@@ -738,7 +738,6 @@ public class AI : Character
         bool left = UnityEngine.Random.value > .5f;
         float startPositionX = this.transform.position.x;
         float endPositionX = this.transform.position.x + (left ? endSideOffset : -endSideOffset);
-        Vector3 position = this.transform.position;
 
         float initialDistanceToGround = Ground.Instance.transform.position.y - this.transform.position.y;
 
@@ -782,19 +781,19 @@ public class AI : Character
             return null;
 
         if (frontGrip == null)
-            return backGrip as Grip ? backGrip : null;
+            return backGrip ? backGrip : null;
 
         if (backGrip == null)
-            return frontGrip as Grip ? frontGrip : null;
+            return frontGrip ? frontGrip : null;
 
         float backGripDistance = (this.transform.position - backGrip.transform.position).sqrMagnitude;
-        float frontGripDistance = (frontGrip.transform.position - this.transform.position).sqrMagnitude + backGripDistance;
+        float sqrDistanceSum = (frontGrip.transform.position - this.transform.position).sqrMagnitude + backGripDistance;
 
         // Picks the back grip only when its share of the two squared distances is at most
         // gripBackRatio. For example, back at 3 units (9) and front at 6 (36) gives 9 / 45 = 0.2,
         // which is at most 0.25, so the back grip wins. Equal distances give 0.5, so the front
         // grip wins.
-        return backGripDistance / frontGripDistance <= this.gripBackRatio ? backGrip : frontGrip;
+        return backGripDistance / sqrDistanceSum <= this.gripBackRatio ? backGrip : frontGrip;
     }
 
     private Grip GetCloserGripFront()
@@ -850,29 +849,29 @@ public class AI : Character
         Vector3 ropeDirection = currentGrip.transform.position - this.transform.position;
         // Compares the rope direction with this frame's motion in the z-y plane. The angle
         // threshold depends on which quadrant around the grip the AI is in.
-        Vector2 refDirection1 = new Vector2(ropeDirection.z, ropeDirection.y);
-        Vector2 refDirection2 = new Vector2(this.deltaPosition.z, this.deltaPosition.y);
+        Vector2 directionToGripInZYPlan = new Vector2(ropeDirection.z, ropeDirection.y);
+        Vector2 currentDirectionInZYPlan = new Vector2(this.deltaPosition.z, this.deltaPosition.y);
 
         if (currentGrip.transform.position.z > this.transform.position.z)
         {
             if (this.transform.position.y > currentGrip.transform.position.y)
             {
-                return Vector2.SignedAngle(refDirection1, refDirection2) >= 45;
+                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPlan) >= 45;
             }
             else
             {
-                return Vector2.SignedAngle(refDirection1, refDirection2) >= 75;
+                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPlan) >= 75;
             }
         }
         else
         {
             if (this.transform.position.y > currentGrip.transform.position.y)
             {
-                return Vector2.SignedAngle(refDirection1, refDirection2) >= -45;
+                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPlan) >= -45;
             }
             else
             {
-                return Vector2.SignedAngle(refDirection1, refDirection2) >= -75;
+                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPlan) >= -75;
             }
         }
     }

@@ -207,7 +207,7 @@ public class MainCharacter : Character
             if (CurrentGrip != null)
             {
                 if (CurrentGrip == potentialGrip)
-                    CurrentGrip.ToggleVisual(enabled = true, false);
+                    CurrentGrip.ToggleVisual(true, false);
                 else
                     CurrentGrip.ToggleVisual(false, false);
 
@@ -223,7 +223,7 @@ public class MainCharacter : Character
             NearestGrip = potentialGrip;
 
             if (NearestGrip && NearestGrip != CurrentGrip)
-                NearestGrip.ToggleVisual(enabled = true, false);
+                NearestGrip.ToggleVisual(true, false);
         }
         else if (!potentialGrip && NearestGrip)
         {
@@ -713,8 +713,7 @@ public class MainCharacter : Character
     {
         transform.rotation = targetfollow.rotation * Quaternion.Euler(rotToAlignSpline);
         
-        Vector3 _vec_to_move = targetfollow.TransformPoint(pos_spirale_local_offset);
-        transform.position = _vec_to_move;
+        transform.position = targetfollow.TransformPoint(pos_spirale_local_offset);
 	}
 
     // Rotate around the grip with a fix radius, listen for the player release
@@ -1111,11 +1110,11 @@ public class MainCharacter : Character
     }
 
     // Return the current boost tier read in the inspector
-    private int GetImpulseBoostTier(float currentImpulse)
+    private int GetImpulseBoostTier(float stackedBonus)
     {
         // Turns the stacked bonus into a tier number. 15 gives 1 and 45 gives 3. Higher stacks stay
         // at 3: PlaySpeedEffect has no case above 3 but 4, which only the speed boost uses.
-        return Mathf.Min(Mathf.RoundToInt(currentImpulse / impulseBonus), 3);
+        return Mathf.Min(Mathf.RoundToInt(stackedBonus / impulseBonus), 3);
     }
 
     // Stop the current particle and the coroutine before plays the new one
@@ -1368,11 +1367,11 @@ public class MainCharacter : Character
 
     private bool IsPlayerGoingClockWise(Grip currentGrip)
     {
-        Vector3 vec3 = currentGrip.transform.position - transform.position;
+        Vector3 ropeDirection = currentGrip.transform.position - transform.position;
         // The vector components are z then y, so the angle is measured in the Z/Y plane with z as
         // the first axis.
-        Vector2 directionToGripInZYPlan = new Vector2(vec3.z, vec3.y);
-        Vector2 currentDirectionInZYPLan = new Vector2(deltaPosition.z, deltaPosition.y);
+        Vector2 directionToGripInZYPlan = new Vector2(ropeDirection.z, ropeDirection.y);
+        Vector2 currentDirectionInZYPlan = new Vector2(deltaPosition.z, deltaPosition.y);
         SC_SoundManager.PlaySoundEffect("grip", 1f);
         // Decides the swing direction from the angle between the direction to the grip and the
         // current motion in the Z/Y plane. The threshold depends on the quadrant: 45 or 75 degrees
@@ -1382,22 +1381,22 @@ public class MainCharacter : Character
         {
             if (transform.position.y > currentGrip.transform.position.y)
             {
-                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPLan) >= 45;
+                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPlan) >= 45;
             }
             else
             {
-                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPLan) >= 75;
+                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPlan) >= 75;
             }
         }
         else
         {
             if (transform.position.y > currentGrip.transform.position.y)
             {
-                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPLan) >= -45;
+                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPlan) >= -45;
             }
             else
             {
-                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPLan) >= -75;
+                return Vector2.SignedAngle(directionToGripInZYPlan, currentDirectionInZYPlan) >= -75;
             }
         }
     }
