@@ -411,10 +411,10 @@ public class GameManager : MonoBehaviour
       
         // This is the already incremented index, so after a win the wheel shows when the new level
         // is a multiple of 4.
-        int i = SC_SaveManager.saveContainer.i_levels;
+        int newLevel = SC_SaveManager.saveContainer.i_levels;
 
         //SHOW WHEEEL OF FOURTUNE
-        if (i % 4 == 0 & victory)
+        if (newLevel % 4 == 0 & victory)
         {
             StartCoroutine(uiManager.ObjectPop(0.3f, UIManager.Instance.whellOfFortuneScreen.transform.Find("PopupParent")));
             UIManager.Instance.whellOfFortuneScreen.SetActive(true);

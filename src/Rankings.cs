@@ -33,34 +33,34 @@ public class Rankings : MonoBehaviour
         /// <summary>
         /// Update the ranking display
         /// </summary>
-        /// <param name="num">Position</param>
+        /// <param name="place">Position</param>
         /// <param name="th">"Letters" version of position. Example: 1st, 2nd, 3rd, etc</param>
-        public void Update(int num, string th)
+        public void Update(int place, string th)
         {
             // Skips redundant UI work when the place has not changed. previousPosition starts at
             // 0, which no real place uses, so the first call always draws.
-            if (previousPosition == num)
+            if (previousPosition == place)
                 return;
 
             // The label text is set even with icons off, so it is already correct if icons come
             // back after a reset.
-            text.text = num + th;
+            text.text = place + th;
 
             if (rankIcons)
             {
-                if (num == 1) //First Place
+                if (place == 1) //First Place
                 {
                     ai.ToggleCrown(true);
                     text.gameObject.SetActive(false);
                 }
-                else if (num != 1)
+                else if (place != 1)
                 {
                     ai.ToggleCrown(false);
                     text.gameObject.SetActive(true);
                 }
             }
 
-            previousPosition = num;
+            previousPosition = place;
         }
 
         /// <summary>
@@ -171,13 +171,13 @@ public class Rankings : MonoBehaviour
         //Handling those that have died
         if (rankingsPlaying.Count > 0)
         {
-            bool some = false;
+            bool anyDied = false;
             // A rival that can no longer trigger is treated as knocked out and placed after
             // everyone still racing.
             var died = rankingsPlaying.Where(x => x.ai.CanTrigger == false).ToList();
             foreach (var di in died)
             {
-                some = true;
+                anyDied = true;
 
                 //Remove from playing
                 rankingsPlaying.Remove(di);
@@ -187,7 +187,7 @@ public class Rankings : MonoBehaviour
             }
 
             //Order those that have died
-            if (some == true)
+            if (anyDied == true)
             {
                 // Knocked-out rivals are re-sorted by z only when a new one joins, so the
                 // player-dead branch can stop at the first one behind.
@@ -268,29 +268,29 @@ public class Rankings : MonoBehaviour
         #endregion
 
         //Counter. Keeps track of player positions
-        int num = 0;
+        int place = 0;
 
         for(int i = 0; i < rankingsFinished.Count; i++)
         {
             // Place numbers skip the player's rank so no rival shows the same number. Example:
             // with the player 2nd, rivals get 1, 3, 4.
-            num = playerRanking == num + 1 ? num + 2 : num + 1;
+            place = playerRanking == place + 1 ? place + 2 : place + 1;
 
-            rankingsFinished[i].Update(num, GetPositionLetters(num));
+            rankingsFinished[i].Update(place, GetPositionLetters(place));
         }
 
         for (int i = 0; i < rankingsPlaying.Count; i++)
         {
-            num = playerRanking == num + 1 ? num + 2 : num + 1;
+            place = playerRanking == place + 1 ? place + 2 : place + 1;
 
-            rankingsPlaying[i].Update(num, GetPositionLetters(num));
+            rankingsPlaying[i].Update(place, GetPositionLetters(place));
         }
 
         for (int i = 0; i < rankingsDied.Count; i++)
         {
-            num = playerRanking == num + 1 ? num + 2 : num + 1;
+            place = playerRanking == place + 1 ? place + 2 : place + 1;
 
-            rankingsDied[i].Update(num, GetPositionLetters(num));
+            rankingsDied[i].Update(place, GetPositionLetters(place));
         }
     }
 

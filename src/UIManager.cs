@@ -151,18 +151,18 @@ public class UIManager : MonoBehaviour
         dic_coins_jump_rewards = new Dictionary<int, bool>();
 
 
-        DateTime _d;
+        DateTime doubleCoinStart;
         // An empty or unparsable saved date fails TryParse and no bonus is resumed.
-        if (DateTime.TryParse(SC_SaveManager.saveContainer.s_date_double_coin, out _d))
+        if (DateTime.TryParse(SC_SaveManager.saveContainer.s_date_double_coin, out doubleCoinStart))
         {
             // The bonus lasts delayChrono seconds (600, ten minutes) from the saved start time, so
             // a restart within that window resumes it with only the remaining time. Example:
             // started 200 s ago, so 400 s are left.
-            if ((DateTime.Now - _d).TotalSeconds < delayChrono)
+            if ((DateTime.Now - doubleCoinStart).TotalSeconds < delayChrono)
             {
                 // Passing false keeps the saved start time, so reopening the app never extends the
                 // bonus.
-                OnclickDoubleCoin(false, delayChrono - (float)(DateTime.Now - _d).TotalSeconds);
+                OnclickDoubleCoin(false, delayChrono - (float)(DateTime.Now - doubleCoinStart).TotalSeconds);
             }
         }
         CheckIfNoAdsBuyed();
@@ -290,7 +290,7 @@ public class UIManager : MonoBehaviour
 
     Coroutine wheelCountCoroutine;
 
-    IEnumerator ChangeWheelCountWithDelay(float _f, Text _txt)
+    IEnumerator ChangeWheelCountWithDelay(float _f_delay, Text _txt)
     {
         txt_WheelCountStartScreen.transform.parent.gameObject.SetActive(false);
         yield return new WaitForSeconds(0.5f);
@@ -304,7 +304,7 @@ public class UIManager : MonoBehaviour
             StartCoroutine(ObjectPop(0.5f, txt_WheelCountStartScreen.transform.parent));
         }
 
-        yield return new WaitForSeconds(_f);
+        yield return new WaitForSeconds(_f_delay);
         _txt.text = _s_new;
     }
 
@@ -597,19 +597,19 @@ public class UIManager : MonoBehaviour
     {
         overlayAlphaColor.gameObject.SetActive(true);
 
-        Color deathFlash = color;
+        Color overlayColor = color;
         float startTime = Time.timeSinceLevelLoad;
 
         //Making the screen white-out
         while (Time.timeSinceLevelLoad <= startTime + fadeIn)
         {
-            deathFlash.a = Mathf.Lerp(0, 1, (Time.timeSinceLevelLoad - startTime) / fadeIn);
-            overlayAlphaColor.color = deathFlash;
+            overlayColor.a = Mathf.Lerp(0, 1, (Time.timeSinceLevelLoad - startTime) / fadeIn);
+            overlayAlphaColor.color = overlayColor;
             yield return null;
         }
 
-        deathFlash.a = 1f;
-        overlayAlphaColor.color = deathFlash;
+        overlayColor.a = 1f;
+        overlayAlphaColor.color = overlayColor;
 
         // toInvoke runs only after the overlay is fully opaque.
         if (toInvoke != null) toInvoke();
@@ -620,13 +620,13 @@ public class UIManager : MonoBehaviour
         //Going back to the game
         while (Time.timeSinceLevelLoad <= startTime + fadeOut)
         {
-            deathFlash.a = Mathf.Lerp(1, 0, (Time.timeSinceLevelLoad - startTime) / fadeOut);
-            overlayAlphaColor.color = deathFlash;
+            overlayColor.a = Mathf.Lerp(1, 0, (Time.timeSinceLevelLoad - startTime) / fadeOut);
+            overlayAlphaColor.color = overlayColor;
             yield return null;
         }
 
-        deathFlash.a = 0;
-        overlayAlphaColor.color = deathFlash;
+        overlayColor.a = 0;
+        overlayAlphaColor.color = overlayColor;
         overlayAlphaColor.gameObject.SetActive(false);
     }
 

@@ -54,7 +54,7 @@ public class WheelOfFortuneManager : MonoBehaviour
 
     public Transform nothanks;
 
-    Coroutine corout;
+    Coroutine noThanksFade;
 
     public GameObject Noadtext;
     
@@ -76,7 +76,7 @@ public class WheelOfFortuneManager : MonoBehaviour
     public int GreenRewardDegrees = 360;
 
     //permet de definir quel valeurs doivent apparaitre
-    private Vector2 Intervalnumber = Vector3.zero;
+    private Vector2 Intervalnumber = Vector2.zero;
 
 
     private Vector3 angles = Vector3.zero;
@@ -107,13 +107,13 @@ public class WheelOfFortuneManager : MonoBehaviour
         // becomes the prize. skinbutton is cleared first, so a skin bought since an earlier
         // opening is not offered again.
         skinbutton = null;
-        SC_SkinButton[] b = SC_ShopScreen.Instance.store_pages[3].skin_buttons;
-        foreach (SC_SkinButton a in b)
+        SC_SkinButton[] pageSkinButtons = SC_ShopScreen.Instance.store_pages[3].skin_buttons;
+        foreach (SC_SkinButton button in pageSkinButtons)
         { 
-            if (a.cl_buyable_item.buyable_status == SO_Shop.CL_BuyableItem.e_buyableStatus.Buyable)
+            if (button.cl_buyable_item.buyable_status == SO_Shop.CL_BuyableItem.e_buyableStatus.Buyable)
             {
-                SkinRewardIcon.sprite = a.cl_buyable_item.spr_icon;
-                skinbutton = a;
+                SkinRewardIcon.sprite = button.cl_buyable_item.spr_icon;
+                skinbutton = button;
                 BlueRewardPanelCoin.SetActive(false);
                 BlueRewardPanelSkin.SetActive(true);
             }
@@ -154,11 +154,11 @@ public class WheelOfFortuneManager : MonoBehaviour
         else
         {
             Noadtext.SetActive(true);
-            Invoke("enableNoadtext", 0.2f);
+            Invoke("hideNoadtext", 0.2f);
         }
     }
 
-    void enableNoadtext()
+    void hideNoadtext()
     {
         Noadtext.SetActive(false);
     }
@@ -176,7 +176,7 @@ public class WheelOfFortuneManager : MonoBehaviour
         {
             SpinAgainButton.gameObject.SetActive(false);
             // Stops the no-thanks fade started after the first reward.
-            StopCoroutine(corout);
+            StopCoroutine(noThanksFade);
             nothanks.gameObject.SetActive(false);
             randomValue = UnityEngine.Random.Range(0, 100);
 
@@ -276,7 +276,7 @@ public class WheelOfFortuneManager : MonoBehaviour
             }
             else
             {
-                corout = StartCoroutine(UIManager.Instance.ObjectEnableAndFadeIn(1f, 1f, nothanks));
+                noThanksFade = StartCoroutine(UIManager.Instance.ObjectEnableAndFadeIn(1f, 1f, nothanks));
                 SpinButton.gameObject.SetActive(false);
                 SpinAgainButton.gameObject.SetActive(true);
             }
@@ -310,7 +310,7 @@ public class WheelOfFortuneManager : MonoBehaviour
         else
         {
             SpinAgainButton.gameObject.SetActive(true);
-            corout = StartCoroutine(UIManager.Instance.ObjectEnableAndFadeIn(1f, 1f, nothanks));
+            noThanksFade = StartCoroutine(UIManager.Instance.ObjectEnableAndFadeIn(1f, 1f, nothanks));
         }
 
         if (!secondSpin)
