@@ -18,7 +18,7 @@ public class BuildingsMovement : MonoBehaviour
     [SerializeField] Material[] buildingMaterials;
 
     MeshRenderer _mr_ground;
-    int _i_orderLevelID;
+    int _i_olderLevelID;
 
     [HideInInspector]
     public List<GameObject> cubes = new List<GameObject>();
@@ -43,12 +43,12 @@ public class BuildingsMovement : MonoBehaviour
             return;
         }
 
-        float _i_lastCubesZ = cubes[cubes.Count - 1].transform.position.z;
+        float lastCubesZ = cubes[cubes.Count - 1].transform.position.z;
         float firstCubesZ = cubes[0].transform.position.z;
 
             // Moves the two oldest patterns to the front on each pass, until the front is at least
             // viewDistanceToMoveItemsToFront ahead of the player.
-            if (MainCharacter.Instance.transform.position.z + viewDistanceToMoveItemsToFront > _i_lastCubesZ)
+            if (MainCharacter.Instance.transform.position.z + viewDistanceToMoveItemsToFront > lastCubesZ)
             {
                 do
                 {
@@ -62,12 +62,12 @@ public class BuildingsMovement : MonoBehaviour
                         // Both moved items take the same Z, the last Z plus distanceFromLastZ, so
                         // they appear to be handled as a pair. If distanceFromLastZ is 0 or less,
                         // this loop never ends.
-                        g_temp.transform.position = new Vector3(g_temp.transform.position.x, g_temp.transform.position.y, _i_lastCubesZ + BuildingsSpawner.Instance.selectedPattern.distanceFromLastZ);
+                        g_temp.transform.position = new Vector3(g_temp.transform.position.x, g_temp.transform.position.y, lastCubesZ + BuildingsSpawner.Instance.selectedPattern.distanceFromLastZ);
                     }
 
-                    _i_lastCubesZ = cubes[cubes.Count - 1].transform.position.z;
+                    lastCubesZ = cubes[cubes.Count - 1].transform.position.z;
 
-                } while (MainCharacter.Instance.transform.position.z + viewDistanceToMoveItemsToFront > _i_lastCubesZ);
+                } while (MainCharacter.Instance.transform.position.z + viewDistanceToMoveItemsToFront > lastCubesZ);
 
             }
             else if (MainCharacter.Instance.transform.position.z - viewDistanceToMoveItemsToBack < firstCubesZ)
@@ -143,7 +143,7 @@ public class BuildingsMovement : MonoBehaviour
     {
 
         int _i_random = Random.Range(0, buildingsColors.Length);
-        if (_i_orderLevelID != SC_SaveManager.saveContainer.i_levels)
+        if (_i_olderLevelID != SC_SaveManager.saveContainer.i_levels)
         {
             while (_i_olderColorID == _i_random)
             {
@@ -152,7 +152,7 @@ public class BuildingsMovement : MonoBehaviour
         }
         
         _i_olderColorID = _i_random;
-        _i_orderLevelID = SC_SaveManager.saveContainer.i_levels;
+        _i_olderLevelID = SC_SaveManager.saveContainer.i_levels;
 
         // Changing shared material assets also persists in the Editor between play sessions.
         buildingMaterials[0].color = buildingsColors[_i_random].Cl_primary;

@@ -25,10 +25,10 @@ public class CoinAnimation : MonoBehaviour
     /// Pool size: this many coins are made once in Start and reused by every launch.
     /// </summary>
     int coinQuantity = 30;
-    float minDisplaySpeed = 0.1f;
-    float maxDisplaySpeed = 0.5f;
-    float minMoveDurationSpeed = 0.3f;
-    float maxMoveDurationSpeed = 1f;
+    float minDisplayDuration = 0.1f;
+    float maxDisplayDuration = 0.5f;
+    float minMoveDuration = 0.3f;
+    float maxMoveDuration = 1f;
     private void Awake()
     {
         Instance = this;
@@ -79,8 +79,8 @@ public class CoinAnimation : MonoBehaviour
             // The integer overload gives offsets from -500 to 499 around the parent anchor.
             Vector2 randomPos = new Vector2(Random.Range(-500, 500), Random.Range(-500, 500));
             item.CoinRect.anchoredPosition = randomPos;
-            item.MoveDuration = Random.Range(minMoveDurationSpeed, maxMoveDurationSpeed);
-            item.DisplayDuration = Random.Range(minDisplaySpeed, maxDisplaySpeed);
+            item.MoveDuration = Random.Range(minMoveDuration, maxMoveDuration);
+            item.DisplayDuration = Random.Range(minDisplayDuration, maxDisplayDuration);
             item.CoinRect.localScale = new Vector3(startScale, startScale, startScale);
             // Read in world space after anchoring, because the move lerps world positions.
             item.StartPosition = item.CoinRect.transform.position;
@@ -125,10 +125,10 @@ public class CoinAnimation : MonoBehaviour
         Vector3 currentScale = new Vector3(1, 1, 1);
         Vector3 endScaleMove = new Vector3(0.5f, 0.5f, 0.5f);
 
-        // Every coin loops for maxMoveDurationSpeed (1 s) even when its MoveDuration is shorter,
+        // Every coin loops for maxMoveDuration (1 s) even when its MoveDuration is shorter,
         // e.g. 0.5 s pushes the curve input to 2, so beyond 1 the curve's wrap mode decides the
         // value.
-        while (Time.time < secondStartTime + maxMoveDurationSpeed)
+        while (Time.time < secondStartTime + maxMoveDuration)
         {
             coin.CoinRect.transform.position = Vector3.Lerp(coin.StartPosition, endPositionCoins.position, animCurveMove.Evaluate((Time.time - secondStartTime) / coin.MoveDuration));
             coin.CoinRect.transform.localScale = Vector3.Lerp(currentScale, endScaleMove, animCurveMove.Evaluate((Time.time - secondStartTime) / coin.MoveDuration));

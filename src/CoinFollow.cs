@@ -45,7 +45,7 @@ public class CoinFollow : MonoBehaviour
 
         Vector3 posScreen = SC_CinematicCamera.instance.cam_cinematic.enabled ?  SC_CinematicCamera.instance.cam_cinematic.WorldToScreenPoint(_v3_pos): Camera.main.WorldToScreenPoint(_v3_pos);
 
-        this.transform.position = new Vector3(posScreen.x, posScreen.y, posScreen.z);
+        this.transform.position = posScreen;
     }
 
     /// <summary>

@@ -31,10 +31,10 @@ public class EndLevel : MonoBehaviour
         {
 
 
-            TextMesh _Tmp = Instantiate(go_TextMesh_Prefab, textes_parent).GetComponent<TextMesh>();
-            _Tmp.transform.localPosition = new Vector3(5.5278f + (5.5278f * i), 0.1f, -5.555641E-02f);
+            TextMesh distanceLabel = Instantiate(go_TextMesh_Prefab, textes_parent).GetComponent<TextMesh>();
+            distanceLabel.transform.localPosition = new Vector3(5.5278f + (5.5278f * i), 0.1f, -5.555641E-02f);
 
-            _Tmp.text = (50 + (i * 50)).ToString();
+            distanceLabel.text = (50 + (i * 50)).ToString();
         }
     }
 

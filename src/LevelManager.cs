@@ -146,9 +146,9 @@ public class LevelManager : MonoBehaviour
 
     // Keeps rings at sorted index 0 mod 4, swaps index 2 mod 4 for a random prefab, destroys the
     // rest; the kept rings are returned.
-    List<Ring> allDeletedRings = RemoveSomeRings(newLevel, ringList);
+    List<Ring> keptRings = RemoveSomeRings(newLevel, ringList);
 
-    SpawnCoins(newLevel, allDeletedRings); // We need the removed rings in order to don't spawn the ring's coins.
+    SpawnCoins(newLevel, keptRings); // Only the kept rings get their coins.
 
     SetAiSpeeds(newLevel);
   }
@@ -156,15 +156,15 @@ public class LevelManager : MonoBehaviour
   private void SpawnCoins(Level currentChunkLevel, List<Ring> ringList)
   {
     // Patterns coins.
-    int value = 0;
+    int waypointCount = 0;
     var waypoints = levelContainer.gameObject.GetComponentsInChildren<Transform>().Where(r => r.tag == "WaypointCoins").ToList();
-    foreach (Transform transform in waypoints)
+    foreach (Transform waypoint in waypoints)
     {
-      value++;
+      waypointCount++;
       // Only every second coin waypoint gets a pattern, and only for the two listed test groups.
-      if (value % 2 == 0 && (SC_AbTestingManager.s_testing_value == "normal" || SC_AbTestingManager.s_testing_value == "greyBumper"))
+      if (waypointCount % 2 == 0 && (SC_AbTestingManager.s_testing_value == "normal" || SC_AbTestingManager.s_testing_value == "greyBumper"))
       {
-        MovingCoins movingCoins = Instantiate(myCoinPatterns.patterns[UnityEngine.Random.Range(0, myCoinPatterns.patterns.Count)], transform);
+        Instantiate(myCoinPatterns.patterns[UnityEngine.Random.Range(0, myCoinPatterns.patterns.Count)], waypoint);
       }
     }
 
@@ -179,11 +179,11 @@ public class LevelManager : MonoBehaviour
       Vector3 position = ring.transform.position;
       Vector3 speed = ring.propulsion.normalized * ring.ringSpeed;
       Vector3 accel = MainCharacter.Instance.gravity * Vector3.down;
-      float f = 0;
+      float firstArcTime = 0;
 
-      // First arc steps to 0.7 s with gravity scaled by 1.5; f keeps its final value so the second
-      // loop can continue the delay count from it.
-      for (; f < .7f; f += coinSpawnTimeDistance)
+      // First arc steps to 0.7 s with gravity scaled by 1.5; firstArcTime keeps its final value so
+      // the second loop can continue the delay count from it.
+      for (; firstArcTime < .7f; firstArcTime += coinSpawnTimeDistance)
       {
         speed += accel * coinSpawnTimeDistance * 1.5f;
         position += speed * coinSpawnTimeDistance;
@@ -192,11 +192,10 @@ public class LevelManager : MonoBehaviour
         if (position.z >= EndLevel.Instance.transform.position.z) break; // end of level
 
         // Skip the first Xs coins
-        if (f > delayBeforeCoinSpawnRing)
+        if (firstArcTime > delayBeforeCoinSpawnRing)
         {
           // Coin instantiation
-          Coin coin = Instantiate(coinPrefab, position, Quaternion.Euler(0, 0, 90), containerCoins.transform);
-          var coinScript = coin.GetComponent<Coin>();
+          Instantiate(coinPrefab, position, Quaternion.Euler(0, 0, 90), containerCoins.transform);
         }
       }
 
@@ -216,11 +215,9 @@ public class LevelManager : MonoBehaviour
 
         if (position.z >= EndLevel.Instance.transform.position.z) break; // end of level
 
-        if (t > delayBeforeCoinSpawnRing - f)
+        if (t > delayBeforeCoinSpawnRing - firstArcTime)
         {
-          Coin coin = Instantiate(coinPrefab, position, Quaternion.Euler(0, 0, 90), containerCoins.transform);
-
-          var coinScript = coin.GetComponent<Coin>();
+          Instantiate(coinPrefab, position, Quaternion.Euler(0, 0, 90), containerCoins.transform);
         }
       }
     }

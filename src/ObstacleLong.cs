@@ -18,7 +18,6 @@ public class ObstacleLong : MonoBehaviour
 
         if (player)
         {
-            Vector3 dir = (player.transform.position - transform.position).normalized;
             player.SetModeBounce(Vector3.up, true);
         }
     }

@@ -79,31 +79,28 @@ public class Ring : MonoBehaviour
 			transform.rotation = Quaternion.Slerp(startRotation, lookRotation, elapsedTime / duration);
 			yield return null;
 		}
-		Quaternion lookRotationWhenFinished = Quaternion.LookRotation(direction);
-		transform.rotation = lookRotationWhenFinished;
+		transform.rotation = Quaternion.LookRotation(direction);
 	}
 
-    private IEnumerator ResetRotation(float delay)
+    private IEnumerator ResetRotation(float duration)
 	{
         // The wait is fixed at one second, so the turn back starts after the 0.5 s tilt has ended;
-        // delay only sets how long the turn back takes.
+        // duration only sets how long the turn back takes.
         yield return new WaitForSecondsRealtime(1f);
 
 		float elapsedTime = 0.0f;
 
 		Quaternion startRotation = transform.rotation;
 
-		while (elapsedTime <= delay)
+		while (elapsedTime <= duration)
 		{
 			elapsedTime += Time.unscaledDeltaTime;
 			// The resting orientation is the identity world rotation, not whatever rotation the
 			// ring had before the tilt.
-			Quaternion lookRotation = Quaternion.identity;
-			transform.rotation = Quaternion.Slerp(startRotation, lookRotation, elapsedTime / delay);
+			transform.rotation = Quaternion.Slerp(startRotation, Quaternion.identity, elapsedTime / duration);
 		    yield return null;
 		}
-		Quaternion lookRotationWhenFinished = Quaternion.identity;
-		transform.rotation = lookRotationWhenFinished;
+		transform.rotation = Quaternion.identity;
 	}
 
 	private IEnumerator SetPlayerModeBoost(MainCharacter character, float delay)

@@ -31,11 +31,11 @@ public class RopeManager : MonoBehaviour
     {
         // Runs in Start so that every AI already exists. A rival without a child LineRenderer
         // leaves a null entry that SetRopeSkin would fail on.
-        AI[] r=  FindObjectsOfType<AI>();
-        ai_line_renderers = new LineRenderer[r.Length];
-        for (int i = 0; i < r.Length; i++)
+        AI[] ais = FindObjectsOfType<AI>();
+        ai_line_renderers = new LineRenderer[ais.Length];
+        for (int i = 0; i < ais.Length; i++)
         {
-            ai_line_renderers[i] = r[i].GetComponentInChildren<LineRenderer>();
+            ai_line_renderers[i] = ais[i].GetComponentInChildren<LineRenderer>();
         }
         SetAiRandomLineRenderers();
     }

@@ -20,10 +20,10 @@ using UnityEngine;
 		Transform headpart = transform.Find("Liam").Find("Liam").Find("_Head");
 		// Int Random.Range excludes the max, so exactly one head child is shown and the rest are
 		// hidden.
-		int numberOfHeadsInMesh = Random.Range(0, headpart.childCount);
+		int chosenHeadIndex = Random.Range(0, headpart.childCount);
 		for(int i=0; i < headpart.childCount; i++)
 		{
-		 	if(i == numberOfHeadsInMesh)
+		 	if(i == chosenHeadIndex)
 			{
 			headpart.GetChild(i).gameObject.SetActive(true);
 			// Each part draws its own material, so head, body and pants can differ.
@@ -38,10 +38,10 @@ using UnityEngine;
 		//For the Upper Body
 		Transform upperbodypart = transform.Find("Liam").Find("Liam").Find("_UpperBody");
 		// As for the head, exactly one upper body child is shown.
-		int numberOfUpperBodyPartsInMesh = Random.Range(0, upperbodypart.childCount);
+		int chosenUpperBodyIndex = Random.Range(0, upperbodypart.childCount);
 		for(int i=0; i < upperbodypart.childCount; i++)
 		{
-		 	if(i == numberOfUpperBodyPartsInMesh)
+		 	if(i == chosenUpperBodyIndex)
 			{
 			upperbodypart.GetChild(i).gameObject.SetActive(true);
 			upperbodypart.GetChild(i).GetComponent<SkinnedMeshRenderer>().sharedMaterial = Li_materials[Random.Range(0, Li_materials.Length)];

@@ -24,16 +24,14 @@ public class SC_CharacterSkins : MonoBehaviour
     head_accesories = new Cl_HeadAccesory[head_accesories_parent[0].childCount];
     for (int i = 0; i < head_accesories_parent[0].childCount; i++)
     {
-      Cl_HeadAccesory accesory = new Cl_HeadAccesory(head_accesories_parent[0].GetChild(i));
-      head_accesories[i] = accesory;
+      head_accesories[i] = new Cl_HeadAccesory(head_accesories_parent[0].GetChild(i));
     }
 
     //set up the normal clothes
     normal_clothes = new Cl_NormalCloth[t_normal_clothes_parent.childCount];
     for (int i = 0; i < t_normal_clothes_parent.childCount; i++)
     {
-      Cl_NormalCloth normalCloth = new Cl_NormalCloth(t_normal_clothes_parent.GetChild(i));
-      normal_clothes[i] = normalCloth;
+      normal_clothes[i] = new Cl_NormalCloth(t_normal_clothes_parent.GetChild(i));
     }
 
     //set up the special clothes
@@ -41,8 +39,7 @@ public class SC_CharacterSkins : MonoBehaviour
     special_clothes = new CL_SpecialCloth[special_chars.Length];
     for (int i = 0; i < special_chars.Length; i++)
     {
-      CL_SpecialCloth specialCloth = new CL_SpecialCloth(special_chars[i]);
-      special_clothes[i] = specialCloth;
+      special_clothes[i] = new CL_SpecialCloth(special_chars[i]);
 
       // Only the first special skeleton stays active; the others are shown later by
       // SetSpecialClothes.
@@ -217,8 +214,7 @@ public class SC_CharacterSkins : MonoBehaviour
 
       for (int i = 0; i < parameters.Length; i++)
       {
-        CL_animator_parameter parameter = new CL_animator_parameter(_animator.parameters[i], _animator);
-        parameters[i] = parameter;
+        parameters[i] = new CL_animator_parameter(_animator.parameters[i], _animator);
       }
     }
     public void PasteAnimatorState(Animator _animator)
@@ -263,9 +259,9 @@ public class SC_CharacterSkins : MonoBehaviour
     }
   }
 
-  public void CopyAnimator(Animator _ator1, Animator _ator2)
+  public void CopyAnimator(Animator _source, Animator _target)
   {
-    new CL_AnimatorState(_ator1).PasteAnimatorState(_ator2);
+    new CL_AnimatorState(_source).PasteAnimatorState(_target);
   }
 
 }

@@ -55,12 +55,12 @@ public class SC_CoinsEffectsV2 : MonoBehaviour
         // A fixed pool of 30 coins is made once and hidden. Every effect moves all of them.
         for (int i = 0; i < 30; i++)
         {
-            CurrentPartCoinsV2 i_newPartTemp = new CurrentPartCoinsV2();
-            i_newPartTemp.rect_Coin = Instantiate(PiecePrefab, t_CoinsEffectParent).GetComponent<RectTransform>();
+            CurrentPartCoinsV2 newPart = new CurrentPartCoinsV2();
+            newPart.rect_Coin = Instantiate(PiecePrefab, t_CoinsEffectParent).GetComponent<RectTransform>();
 
-            i_newPartTemp.rect_Coin.gameObject.SetActive(false);
+            newPart.rect_Coin.gameObject.SetActive(false);
 
-            li_CurrentPartCoins.Add(i_newPartTemp);
+            li_CurrentPartCoins.Add(newPart);
         }
     }
 

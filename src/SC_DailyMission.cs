@@ -277,16 +277,16 @@ public class SC_DailyMission : MonoBehaviour
         li_Sc_Missions[2].StartMissionUpdateAnimation();
     }
 
-    IEnumerator ObjectPop(float delay, Transform _t_Object)
+    IEnumerator ObjectPop(float duration, Transform _t_Object)
     {
         _t_Object.gameObject.SetActive(true);
 
-        // delay is the pop length in seconds; the scale follows animationPop over a ratio from 0
+        // duration is the pop length in seconds; the scale follows animationPop over a ratio from 0
         // to 1.
         float StartTime = Time.time;
-        while (Time.time <= StartTime + delay)
+        while (Time.time <= StartTime + duration)
         {
-            float Ratio = (Time.time - StartTime) / delay;
+            float Ratio = (Time.time - StartTime) / duration;
             float scale = 1 * animationPop.Evaluate(Ratio);
             _t_Object.localScale = new Vector3(scale, scale, scale);
             yield return null;
